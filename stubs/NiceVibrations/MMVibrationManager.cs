@@ -1,0 +1,18 @@
+// Stand-in for the MoreMountains.NiceVibrations haptics package (a device feature): each haptic
+// is printed so a run shows it, and counted.
+using System;
+
+namespace MoreMountains.NiceVibrations
+{
+    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact, RigidImpact, SoftImpact, None }
+
+    public static class MMVibrationManager
+    {
+        public static int HapticCount;
+        public static void Haptic(HapticTypes type)
+        {
+            HapticCount++;
+            Console.WriteLine("[haptic] " + type);
+        }
+    }
+}
