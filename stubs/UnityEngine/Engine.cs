@@ -128,6 +128,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds (unscaled).</summary>
         public static void Frame(float deltaTime)
         {
+            WWW.PaceFrame(deltaTime);
             Time.Advance(deltaTime);
             UI.EventSystemCore.Process();
             foreach (var mb in ActiveBehaviours())

@@ -167,16 +167,26 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
-        readonly System.Threading.Tasks.Task task;
+        System.Threading.Tasks.Task task;
         byte[] data;
         long received, total = -1;
         public string url { get; }
         public string error { get; private set; }
 
+        static readonly List<System.Threading.Tasks.Task> pending = new List<System.Threading.Tasks.Task>();
+
+        /// <summary>Frames run faster than real time here; while downloads are on their way a frame
+        /// takes up to its real length, so a download answers within the frames that wait for it.</summary>
+        internal static void PaceFrame(float seconds)
+        {
+            pending.RemoveAll(t => t.IsCompleted);
+            if (pending.Count > 0) System.Threading.Tasks.Task.WaitAll(pending.ToArray(), TimeSpan.FromSeconds(seconds));
+        }
+
         public WWW(string url)
         {
             this.url = url;
-            task = System.Threading.Tasks.Task.Run(async () =>
+            pending.Add(task = System.Threading.Tasks.Task.Run(async () =>
             {
                 try
                 {
@@ -191,7 +201,7 @@ namespace UnityEngine
                     if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
                 catch (Exception e) { error = e.InnerException?.Message ?? e.Message; data = new byte[0]; }
-            });
+            }));
         }
 
         public bool isDone => task.IsCompleted;
