@@ -16,6 +16,7 @@ namespace Player
         public static void Register(Options o)
         {
             options = o;
+            GameAssets.Build();
             SceneManager.Register(0, "Game", BuildGame);
             SceneManager.Register(1, "AdsTest", BuildAdsTest);
             SceneManager.Register(2, "NumbersTest", BuildNumbersTest);
@@ -24,13 +25,18 @@ namespace Player
         static void BuildNumbersTest()
         {
             var go = new GameObject("Test");
-            go.AddComponent<Test>();
+            go.AddComponent<Test>().bigInt = new Numerics.UnityBigInteger("1000");
         }
 
         static partial void BuildGameScene();
+        static partial void BuildAdsObjects();
         static partial void BuildAdsTestScene();
 
-        static void BuildGame() => BuildGameScene();
+        static void BuildGame()
+        {
+            BuildGameScene();
+            BuildAdsObjects();
+        }
         static void BuildAdsTest() => BuildAdsTestScene();
     }
 }

@@ -203,6 +203,11 @@ public class AdsController : MonoBehaviour
         }
         if (enableLogs)
             Logger.Instance().Log("Failed " + IsAdReady(type));
+        // No provider could serve it: the dummy panel stands in, and its close reaches onFinish.
+        dummyCallback = onFinish;
+        if (dummyads != null) dummyads.SetActive(true);
+        DummyAd dummy = type == AdsProvider.AdType.banner ? banner : fullbanner;
+        if (dummy != null) dummy.Show(type == AdsProvider.AdType.unskipablevideo ? 5f : 0f);
     }
 
 

@@ -22,12 +22,12 @@ public class Test : MonoBehaviour
     [ContextMenu("TestMult")]
     public void TestMult()
     {
-        Debug.Log((new UnityBigInteger((BigInteger)560) * 520.05).ToString());
+        Debug.Log((new UnityBigInteger((BigInteger)560) * 520.05).ToString);
     }
     [ContextMenu("TestDivide")]
     public void TestDivide()
     {
-        Debug.Log((new UnityBigInteger((BigInteger)15500) / 2.22).ToString());
+        Debug.Log((new UnityBigInteger((BigInteger)15500) / 2.22).ToString);
     }
 
     private void Update()
