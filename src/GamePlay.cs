@@ -153,11 +153,11 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     {
         DateTime date = new DateTime();
         DateTime.TryParse(PlayerPrefs.GetString("LastGameTime"), out date);
-        // This value comes from the gap between now and the LastGameTime saved when the game lost
-        // focus. If the saved string does not parse, date keeps its default value.
-        GetSeconds = CheckTimeOut(date).Seconds;
+        // This value is the whole gap in seconds between now and the LastGameTime saved when the
+        // game lost focus. If the saved string does not parse, date keeps its default value.
+        GetSeconds = (float)CheckTimeOut(date).TotalSeconds;
 
-        CheckPassiveIncomeExample(CheckTimeOut(date).Seconds);
+        CheckPassiveIncomeExample((int)CheckTimeOut(date).TotalSeconds);
         BlockShapeSpawner.Instance.Scroll.enabled = false;
     }
 
