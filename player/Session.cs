@@ -60,13 +60,14 @@ namespace Player
                     case "click":
                         var button = Engine.AllObjects().Where(g => g.name == a[1] && g.activeInHierarchy).Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
                         if (button == null) output.WriteLine("no active button " + a[1]);
-                        else if (!button.Press()) output.WriteLine("button " + a[1] + " is not interactable");
+                        else if (!button.IsInteractable()) output.WriteLine("button " + a[1] + " is not interactable");
+                        else Engine.Guard(() => button.Press());
                         Frames(1);
                         break;
                     case "select":
                         var dropdown = Find(a[1])?.GetComponent<Dropdown>();
                         if (dropdown == null) output.WriteLine("no active dropdown " + a[1]);
-                        else dropdown.value = int.Parse(a[2]);
+                        else Engine.Guard(() => dropdown.value = int.Parse(a[2]));
                         Frames(1);
                         break;
                     case "scroll":
@@ -125,7 +126,8 @@ namespace Player
                 var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .FirstOrDefault(m => m.GetCustomAttributes<ContextMenu>().Any(c => c.menuItem == item));
                 if (method == null) continue;
-                method.Invoke(target, null);
+                try { method.Invoke(target, null); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                 return;
             }
             output.WriteLine("no menu item " + item + " on " + objectName);

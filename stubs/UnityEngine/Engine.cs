@@ -130,7 +130,7 @@ namespace UnityEngine
         {
             WWW.PaceFrame(deltaTime);
             Time.Advance(deltaTime);
-            UI.EventSystemCore.Process();
+            Guard(UI.EventSystemCore.Process);
             foreach (var mb in ActiveBehaviours())
                 if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled) { mb.started = true; CallMessage(mb, "Start"); }
             foreach (var mb in ActiveBehaviours())
@@ -143,7 +143,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (!inv.mb.destroyed && inv.mb.go != null) CallMessage(inv.mb, inv.method);
             }
-            AfterUpdate?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
+            Guard(() => AfterUpdate?.Invoke(Time.deltaTime, Time.unscaledDeltaTime));
             foreach (var mb in ActiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate");
             foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToList())
@@ -152,6 +152,13 @@ namespace UnityEngine
                 DestroyNow(d.obj);
             }
             Input.EndFrame();
+        }
+
+        /// <summary>Runs engine-called script code; an exception is logged and the frame goes on, as in the engine.</summary>
+        public static void Guard(Action action)
+        {
+            try { action(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         /// <summary>Sends OnApplicationFocus to every active script.</summary>

@@ -291,7 +291,10 @@ namespace UnityEngine
                 if (waitingOn is Coroutine inner && !inner.done) return;
                 waitingOn = null;
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); done = true; owner.coroutines.Remove(this); return; }
+                if (!more) { stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) { waitingOn = w; waitUntil = Time.time + w.seconds; return; }
