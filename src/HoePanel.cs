@@ -103,8 +103,8 @@ public class HoePanel : MonoBehaviour
 		hoeBaseDamage.CurrentBaseDamage = (new UnityBigInteger(hoeBaseDamage.CurrentBaseDamage) + new UnityBigInteger(hoeBaseDamage.AddBaseDamage)).ToString;
 		// Costs grow by a factor of 1.5 per purchase. For example, a cost of 100 becomes 150, then
 		// 225.
-		CheckButtonInteractable();
 		hoeBaseDamage.CurrentCostUpgrade = (new UnityBigInteger(hoeBaseDamage.CurrentCostUpgrade) * 1.5).ToString;
+		CheckButtonInteractable();
 
 		UpdateInformation();
 		PlayerData.Instance.HoeBaseDamageInfo = hoeBaseDamage;
@@ -128,9 +128,9 @@ public class HoePanel : MonoBehaviour
 			hoeCriticalHit.CurrentChanceCriticalHit = 100f;
 			chanceCriticalLevelUpButton.interactable = false;
 		}
-		CheckButtonInteractable();
 
 		hoeCriticalHit.CurrentCostUpgrade = PlayerData.Instance.RoundUp(hoeCriticalHit.CurrentCostUpgrade, 1.5);
+		CheckButtonInteractable();
 		
 		UpdateInformation();
 		PlayerData.Instance.HoeCriticalHitInfo = hoeCriticalHit;
@@ -147,9 +147,9 @@ public class HoePanel : MonoBehaviour
 
 		hoeMultiCriticalHit.CurrentMultiCriticalHit = (float)Math.Round(hoeMultiCriticalHit.CurrentMultiCriticalHit, 2);
 
-		CheckButtonInteractable();
 
 		hoeMultiCriticalHit.CurrentCostUpgrade = PlayerData.Instance.RoundUp(hoeMultiCriticalHit.CurrentCostUpgrade, 1.5);
+		CheckButtonInteractable();
 		
 		UpdateInformation();
 		PlayerData.Instance.HoeMultiCriticalHitInfo = hoeMultiCriticalHit;
