@@ -55,16 +55,6 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     private float cardSpacing = 10f;
 
     /// <summary>
-    /// Shape prefabs used when a sapling's shapeBlock or a booster's BoosterBlock is not set:
-    /// saplings are matched by the prefab's ShapeID against BlockID, boosters by BoosterType.
-    /// </summary>
-    [Header("Префабы фигур (если не заданы в данных)")]
-    [SerializeField]
-    private List<ShapeInfo> saplingShapePrefabs = new List<ShapeInfo>();
-    [SerializeField]
-    private List<ShapeInfo> boosterShapePrefabs = new List<ShapeInfo>();
-
-    /// <summary>
     /// Shelf shapes, saplings in PlayerData.ShapeBlocks order, then boosters in
     /// PlayerData.BoosterInfoList order.
     /// </summary>
@@ -86,8 +76,6 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     /// </summary>
     [HideInInspector] public ShapeInfo CreatedLastShapeInfo;
 
-    private readonly List<BoosterInformation> boosterCardList = new List<BoosterInformation>();
-    private readonly List<ShapeBlockSpawn> saplingInfoList = new List<ShapeBlockSpawn>();
 
     public ScrollRect GetBoosterScrollRect
     {
@@ -126,34 +114,17 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     //заполняем полки карточками саженцев и бустеров
     public void FillShapeContainer()
     {
-        ClearShapeContainer();
-
         List<RectTransform> saplingCards = new List<RectTransform>();
         List<RectTransform> boosterCards = new List<RectTransform>();
 
-        List<ShapeBlockSpawn> shapeBlocks = PlayerData.Instance.ShapeBlocks ?? new List<ShapeBlockSpawn>();
-        List<BoosterInfo> boosterInfos = PlayerData.Instance.BoosterInfoList ?? new List<BoosterInfo>();
-
-        for (int i = 0; i < shapeBlocks.Count; i++)
+        foreach (ShapeBlockSpawn shapeBlockInfo in PlayerData.Instance.ShapeBlocks)
         {
-            ShapeBlockSpawn shapeBlockInfo = shapeBlocks[i];
-            ShapeInfo shapePrefab = GetSaplingShapePrefab(shapeBlockInfo);
-            if (shapePrefab == null)
-            {
-                Debug.LogError("Sapling shape prefab not found, BlockID " + shapeBlockInfo.BlockID);
-                continue;
-            }
-
             ShapeInfoPrefab card = Instantiate(saplingCardPrefab, SaplingContainer);
             card.gameObject.SetActive(true);
 
-            ShapeInfo shapeInfo = Instantiate(shapePrefab, card.ShapeSpawn);
-            shapeInfo.gameObject.SetActive(true);
-            shapeInfo.transform.localPosition = Vector3.zero;
+            ShapeInfo shapeInfo = Spawn(shapeBlockInfo.shapeBlock, card.ShapeSpawn, card.ShapeSpawn.position);
             SetSaplingSettings(shapeInfo, shapeBlockInfo);
-
-            AddShelfShape(shapeInfo);
-            saplingInfoList.Add(shapeBlockInfo);
+            ShapeInfoList.Add(shapeInfo);
             ShapeInfoPrefabList.Add(card);
 
             // The shelf shape shows its first form without the planting animations; the card
@@ -164,28 +135,17 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
             saplingCards.Add(card.transform as RectTransform);
         }
 
-        for (int i = 0; i < boosterInfos.Count; i++)
+        for (int i = 0; i < PlayerData.Instance.BoosterInfoList.Count; i++)
         {
-            BoosterInfo boosterInfo = boosterInfos[i];
-            ShapeInfo shapePrefab = GetBoosterShapePrefab(boosterInfo);
-            if (shapePrefab == null)
-            {
-                Debug.LogError("Booster shape prefab not found, type " + boosterInfo.BoosterType);
-                continue;
-            }
-
-            bool hasSlot = i < boosterCardSlots.Count && boosterCardSlots[i] != null;
+            BoosterInfo boosterInfo = PlayerData.Instance.BoosterInfoList[i];
+            bool hasSlot = i < boosterCardSlots.Count;
             BoosterInformation card = Instantiate(boosterCardPrefab, hasSlot ? boosterCardSlots[i] : BoosterContainer);
             card.gameObject.SetActive(true);
 
-            ShapeInfo shapeInfo = Instantiate(shapePrefab, card.SpawnBooster);
-            shapeInfo.gameObject.SetActive(true);
-            shapeInfo.transform.localPosition = Vector3.zero;
+            ShapeInfo shapeInfo = Spawn(boosterInfo.BoosterBlock, card.SpawnBooster, card.SpawnBooster.position);
             SetBoosterSettings(shapeInfo, boosterInfo);
-
-            AddShelfShape(shapeInfo);
+            ShapeInfoList.Add(shapeInfo);
             BoosterInfoList.Add(boosterInfo);
-            boosterCardList.Add(card);
 
             shapeInfo.Init(false, 0);
             card.Init(shapeInfo);
@@ -211,31 +171,11 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     /// </summary>
     public ShapeInfo CreateShapeID(Transform parent, Vector3 position, int shapeID, int indexForm)
     {
-        ShapeBlockSpawn shapeBlockInfo = FindSaplingInfo(shapeID);
-        if (shapeBlockInfo == null)
-        {
-            Debug.LogError("Not found shape id " + shapeID);
-            return null;
-        }
-
-        ShapeInfo shapePrefab = GetSaplingShapePrefab(shapeBlockInfo);
-        if (shapePrefab == null)
-        {
-            Debug.LogError("Sapling shape prefab not found, BlockID " + shapeID);
-            return null;
-        }
-
-        ShapeInfo shapeInfo = Instantiate(shapePrefab, parent);
-        shapeInfo.gameObject.SetActive(true);
-        // Drawn above the parent's other children while it is dragged.
-        shapeInfo.transform.SetAsLastSibling();
-        shapeInfo.transform.position = position;
-        SetSaplingSettings(shapeInfo, shapeBlockInfo);
-
-        CreatedLastShapeInfo = shapeInfo;
-        shapeInfo.Init(true, indexForm);
-
-        return shapeInfo;
+        ShapeBlockSpawn shapeBlockInfo = GetShapeInfo(shapeID);
+        CreatedLastShapeInfo = Spawn(shapeBlockInfo.shapeBlock, parent, position);
+        SetSaplingSettings(CreatedLastShapeInfo, shapeBlockInfo);
+        CreatedLastShapeInfo.Init(true, indexForm);
+        return CreatedLastShapeInfo;
     }
 
     /// <summary>
@@ -245,30 +185,10 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     public ShapeInfo CreateShapeID(Transform parent, Vector3 position, int indexForm, BoosterTypeEnum boosterType)
     {
         BoosterInfo boosterInfo = BoosterInfoList.Find(info => info.BoosterType == boosterType);
-        if (boosterInfo == null)
-        {
-            Debug.LogError("Not found booster " + boosterType);
-            return null;
-        }
-
-        ShapeInfo shapePrefab = GetBoosterShapePrefab(boosterInfo);
-        if (shapePrefab == null)
-        {
-            Debug.LogError("Booster shape prefab not found, type " + boosterType);
-            return null;
-        }
-
-        ShapeInfo shapeInfo = Instantiate(shapePrefab, parent);
-        shapeInfo.gameObject.SetActive(true);
-        // Drawn above the parent's other children while it is dragged.
-        shapeInfo.transform.SetAsLastSibling();
-        shapeInfo.transform.position = position;
-        SetBoosterSettings(shapeInfo, boosterInfo);
-
-        CreatedLastShapeInfo = shapeInfo;
-        shapeInfo.Init(true, indexForm);
-
-        return shapeInfo;
+        CreatedLastShapeInfo = Spawn(boosterInfo.BoosterBlock, parent, position);
+        SetBoosterSettings(CreatedLastShapeInfo, boosterInfo);
+        CreatedLastShapeInfo.Init(true, indexForm);
+        return CreatedLastShapeInfo;
     }
 
     /// <summary>
@@ -276,13 +196,14 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     /// </summary>
     public ShapeBlockSpawn GetShapeInfo(int blockID)
     {
-        ShapeBlockSpawn shapeBlockInfo = FindSaplingInfo(blockID);
-        if (shapeBlockInfo == null)
+        int index = PlayerData.Instance.ShapeBlocks.FindIndex(info => info.BlockID == blockID);
+        if (index == -1)
         {
             Debug.LogError("Not found shape id " + blockID);
+            return null;
         }
 
-        return shapeBlockInfo;
+        return PlayerData.Instance.ShapeBlocks[index];
     }
 
     /// <summary>
@@ -300,44 +221,16 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
         return BoosterInfoList[index];
     }
 
-    private ShapeBlockSpawn FindSaplingInfo(int blockID)
-    {
-        int index = saplingInfoList.FindIndex(info => info.BlockID == blockID);
-        return index != -1 ? saplingInfoList[index] : null;
-    }
-
     /// <summary>
-    /// The sapling's own shapeBlock prefab, or else the fallback prefab with the same ShapeID.
+    /// A shape from its prefab, shown and drawn above the parent's other children, at position.
     /// </summary>
-    private ShapeInfo GetSaplingShapePrefab(ShapeBlockSpawn shapeBlockInfo)
+    private ShapeInfo Spawn(GameObject shapePrefab, Transform parent, Vector3 position)
     {
-        if (shapeBlockInfo.shapeBlock != null)
-        {
-            ShapeInfo shapeInfo = shapeBlockInfo.shapeBlock.GetComponent<ShapeInfo>();
-            if (shapeInfo != null)
-            {
-                return shapeInfo;
-            }
-        }
-
-        return saplingShapePrefabs.Find(prefab => prefab != null && prefab.ShapeID == shapeBlockInfo.BlockID);
-    }
-
-    /// <summary>
-    /// The booster's own BoosterBlock prefab, or else the fallback prefab of the same type.
-    /// </summary>
-    private ShapeInfo GetBoosterShapePrefab(BoosterInfo boosterInfo)
-    {
-        if (boosterInfo.BoosterBlock != null)
-        {
-            ShapeInfo shapeInfo = boosterInfo.BoosterBlock.GetComponent<ShapeInfo>();
-            if (shapeInfo != null)
-            {
-                return shapeInfo;
-            }
-        }
-
-        return boosterShapePrefabs.Find(prefab => prefab != null && prefab.BoosterType == boosterInfo.BoosterType);
+        ShapeInfo shapeInfo = Instantiate(shapePrefab, parent).GetComponent<ShapeInfo>();
+        shapeInfo.gameObject.SetActive(true);
+        shapeInfo.transform.SetAsLastSibling();
+        shapeInfo.transform.position = position;
+        return shapeInfo;
     }
 
     /// <summary>
@@ -358,51 +251,7 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
         shapeInfo.BoosterBlockInfo = boosterInfo;
         shapeInfo.isBooster = true;
         shapeInfo.BoosterType = boosterInfo.BoosterType;
-        if (boosterInfo.BoosterSprite != null)
-        {
-            shapeInfo.BoosterSprite = boosterInfo.BoosterSprite;
-        }
-    }
-
-    private void AddShelfShape(ShapeInfo shapeInfo)
-    {
-        // Saved placements and planted cells refer to shapes by ShapeID and read ShapeInfoList at
-        // that index, so the data's BlockIDs must run 0, 1, 2, ... in list order.
-        if (shapeInfo.ShapeID != ShapeInfoList.Count)
-        {
-            Debug.LogWarning("Shape " + shapeInfo.ShapeID + " is at index " + ShapeInfoList.Count + " of ShapeInfoList");
-        }
-
-        ShapeInfoList.Add(shapeInfo);
-    }
-
-    /// <summary>
-    /// Removes the cards of an earlier fill, so filling again rebuilds the shelves from the
-    /// current data.
-    /// </summary>
-    private void ClearShapeContainer()
-    {
-        for (int i = 0; i < ShapeInfoPrefabList.Count; i++)
-        {
-            if (ShapeInfoPrefabList[i] != null)
-            {
-                Destroy(ShapeInfoPrefabList[i].gameObject);
-            }
-        }
-
-        for (int i = 0; i < boosterCardList.Count; i++)
-        {
-            if (boosterCardList[i] != null)
-            {
-                Destroy(boosterCardList[i].gameObject);
-            }
-        }
-
-        ShapeInfoList.Clear();
-        BoosterInfoList.Clear();
-        ShapeInfoPrefabList.Clear();
-        boosterCardList.Clear();
-        saplingInfoList.Clear();
+        shapeInfo.BoosterSprite = boosterInfo.BoosterSprite;
     }
 
     /// <summary>
