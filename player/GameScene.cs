@@ -576,55 +576,31 @@ namespace Player
                 return panel.transform;
             }
 
-            // Level-up reward.
-            var levelUpPanel = ScreenBase("LevelUpScreen", "LevelUpTitle", out var levelUpGo);
-            TextAt("LevelUpRewardLabel", levelUpPanel, W / 2f, H / 2f + 150f, 800f, 60f, "", "Reward");
-            var levelUpReward = TextAt("LevelUpRewardText", levelUpPanel, W / 2f, H / 2f + 60f, 800f, 90f, "", null, 64);
-            var levelUpTakeX3 = ButtonAt("LevelUpTakeX3Button", levelUpPanel, W / 2f, H / 2f - 120f, 500f, 120f, null, "TakeX3");
-            var levelUpTake = ButtonAt("LevelUpTakeButton", levelUpPanel, W / 2f, H / 2f - 290f, 400f, 100f, null, "Take");
-            levelUpTake.gameObject.SetActive(false);
-            var levelUpGold = new GameObject("LevelUpGold");
-            levelUpGold.transform.SetParent(levelUpPanel, false);
-            var levelUpScreen = levelUpGo.AddComponent<ScreenLevelUp>();
-            Ui.Set(levelUpScreen, "getIncomeButon", levelUpTake);
-            Ui.Set(levelUpScreen, "getIncomeAdsButton", levelUpTakeX3);
-            Ui.Set(levelUpScreen, "incomeText", levelUpReward);
-            Ui.Set(levelUpScreen, "goldParticle", levelUpGold.AddComponent<ParticleSystem>());
-            screens.Add(levelUpScreen);
+            // The three reward screens: an amount, "x3" after a rewarded ad, and "Take" after 3 s.
+            T RewardScreen<T>(string name, string prefix, string amount, string titleTerm, string labelTerm, string takeField, string adsField) where T : ScreenGUI
+            {
+                var panel = ScreenBase(name, titleTerm, out var go);
+                TextAt(amount + "Label", panel, W / 2f, H / 2f + 150f, 800f, 120f, "", labelTerm, 36);
+                var reward = TextAt(amount + "Text", panel, W / 2f, H / 2f + 40f, 800f, 90f, "", null, 64);
+                var takeX3 = ButtonAt(prefix + "TakeX3Button", panel, W / 2f, H / 2f - 120f, 500f, 120f, null, "TakeX3");
+                var take = ButtonAt(prefix + "TakeButton", panel, W / 2f, H / 2f - 290f, 400f, 100f, null, "Take");
+                take.gameObject.SetActive(false);
+                var gold = new GameObject(prefix + "Gold");
+                gold.transform.SetParent(panel, false);
+                var screen = go.AddComponent<T>();
+                Ui.Set(screen, takeField, take);
+                Ui.Set(screen, adsField, takeX3);
+                Ui.Set(screen, "incomeText", reward);
+                Ui.Set(screen, "goldParticle", gold.AddComponent<ParticleSystem>());
+                screens.Add(screen);
+                return screen;
+            }
 
-            // Offline income.
-            var offlinePanel = ScreenBase("OfflineIncomeScreen", "OfflineIncomeTitle", out var offlineGo);
-            TextAt("OfflineIncomeLabel", offlinePanel, W / 2f, H / 2f + 150f, 800f, 120f, "", "OfflineIncomeText", 36);
-            var offlineIncome = TextAt("OfflineIncomeText", offlinePanel, W / 2f, H / 2f + 30f, 800f, 90f, "", null, 64);
-            var offlineTakeX3 = ButtonAt("OfflineTakeX3Button", offlinePanel, W / 2f, H / 2f - 120f, 500f, 120f, null, "TakeX3");
-            var offlineTake = ButtonAt("OfflineTakeButton", offlinePanel, W / 2f, H / 2f - 290f, 400f, 100f, null, "Take");
-            offlineTake.gameObject.SetActive(false);
-            var offlineGold = new GameObject("OfflineGold");
-            offlineGold.transform.SetParent(offlinePanel, false);
-            var offlineScreen = offlineGo.AddComponent<ScreenPassiveIncomeExample>();
-            Ui.Set(offlineScreen, "getIncomeButton", offlineTake);
-            Ui.Set(offlineScreen, "getIncomeAdsButton", offlineTakeX3);
-            Ui.Set(offlineScreen, "incomeText", offlineIncome);
-            Ui.Set(offlineScreen, "goldParticle", offlineGold.AddComponent<ParticleSystem>());
-            screens.Add(offlineScreen);
-
-            // Cockroach reward.
-            var ravenPanel = ScreenBase("RavenScreen", "CockroachTitle", out var ravenGo);
-            TextAt("RavenRewardLabel", ravenPanel, W / 2f, H / 2f + 150f, 800f, 60f, "", "Reward");
-            var ravenReward = TextAt("RavenRewardText", ravenPanel, W / 2f, H / 2f + 60f, 800f, 90f, "", null, 64);
-            var ravenTakeX3 = ButtonAt("RavenTakeX3Button", ravenPanel, W / 2f, H / 2f - 120f, 500f, 120f, null, "TakeX3");
-            var ravenTake = ButtonAt("RavenTakeButton", ravenPanel, W / 2f, H / 2f - 290f, 400f, 100f, null, "Take");
-            ravenTake.gameObject.SetActive(false);
-            var ravenGold = new GameObject("RavenGold");
-            ravenGold.transform.SetParent(ravenPanel, false);
-            var ravenScreen = ravenGo.AddComponent<ScreenRaven>();
-            Ui.Set(ravenScreen, "getRewardButton", ravenTake);
-            Ui.Set(ravenScreen, "getRewardAdsButton", ravenTakeX3);
-            Ui.Set(ravenScreen, "incomeText", ravenReward);
-            Ui.Set(ravenScreen, "goldParticle", ravenGold.AddComponent<ParticleSystem>());
+            RewardScreen<ScreenLevelUp>("LevelUpScreen", "LevelUp", "LevelUpReward", "LevelUpTitle", "Reward", "getIncomeButon", "getIncomeAdsButton");
+            RewardScreen<ScreenPassiveIncomeExample>("OfflineIncomeScreen", "Offline", "OfflineIncome", "OfflineIncomeTitle", "OfflineIncomeText", "getIncomeButton", "getIncomeAdsButton");
+            var ravenScreen = RewardScreen<ScreenRaven>("RavenScreen", "Raven", "RavenReward", "CockroachTitle", "Reward", "getRewardButton", "getRewardAdsButton");
             Ui.Set(ravenScreen, "incomeFromMinX1", 1);
             Ui.Set(ravenScreen, "incomeFromMinX3", 3);
-            screens.Add(ravenScreen);
 
             // Settings.
             var settingsPanel = ScreenBase("SettingsScreen", "SettingsTitle", out var settingsGo);
