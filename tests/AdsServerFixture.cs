@@ -48,9 +48,9 @@ namespace Tests
         public string Url(string file, int port = 0) => $"http://127.0.0.1:{(port == 0 ? Port : port)}/{file}";
 
         /// <summary>Runs the player on a scene with the ads URLs of this server (or of another port).</summary>
-        public string Run(string data, int scene, string commands, int port = 0, string screen = "1080x1920", string image = "verticalImage.png")
+        public string Run(string data, int scene, string commands, int port = 0, string screen = "1080x1920", string image = "verticalImage.png", string settings = "AdsSettings.xml")
             => PlayerRun.Run(data, commands, "--scene", scene.ToString(), "--screen", screen,
-                "--ads-url", Url("AdsSettings.xml?app=", port), "--ads-image-url", Url(image + "?app=", port));
+                "--ads-url", Url(settings + "?app=", port), "--ads-image-url", Url(image + "?app=", port));
 
         public void Dispose()
         {

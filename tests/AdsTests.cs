@@ -84,6 +84,14 @@ namespace Tests
             Assert.Single(Out.Lines(o, "Show OwnAdsProvider"));
         }
 
+        [Fact] // CHANCE 0 for AdMob and 100 for the own ads: the roll, not the list order, picks the own ad each time
+        public void ProviderChoice_ChanceRoll()
+        {
+            var o = Out.Clean(Server.Run(PlayerRun.NewData(), 1, "wait 1; select AdTypeDropdown 1; click ShowAdButton; click OwnAdCloseButton; wait 0.5; click ShowAdButton", settings: "AdsSettingsChance.xml"));
+            Assert.Equal(2, Out.Lines(o, "Show OwnAdsProvider").Length);
+            Assert.DoesNotContain("[ads] interstitial opening", o);
+        }
+
         [Fact] // SHOWTOPBANNER 1,1,0: loading scene 2 hides the banner; AutoBanner then asks again, as after every load.
         public void SceneRules_BannerHiddenOnNumbersTestThenAutoBannerAsksAgain()
         {
