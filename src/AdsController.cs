@@ -205,9 +205,8 @@ public class AdsController : MonoBehaviour
             Logger.Instance().Log("Failed " + IsAdReady(type));
         // No provider could serve it: the dummy panel stands in, and its close reaches onFinish.
         dummyCallback = onFinish;
-        if (dummyads != null) dummyads.SetActive(true);
-        DummyAd dummy = type == AdsProvider.AdType.banner ? banner : fullbanner;
-        if (dummy != null) dummy.Show(type == AdsProvider.AdType.unskipablevideo ? 5f : 0f);
+        dummyads.SetActive(true);
+        (type == AdsProvider.AdType.banner ? banner : fullbanner).Show(type == AdsProvider.AdType.unskipablevideo ? 5f : 0f);
     }
 
 
