@@ -192,7 +192,7 @@ namespace Player
             fieldContent.pivot = new Vector2(0.5f, 0f);
             fieldContent.anchoredPosition = Vector2.zero;
             var fieldStack = fieldContentGo.AddComponent<FieldStack>();
-            fieldView.AddComponent<ViewportClip>();
+            fieldView.AddComponent<RectMask2D>();
             fieldStack.FieldHeight = fs;
             fieldScroll.content = fieldContent;
             fieldScroll.viewport = (RectTransform)fieldView.transform;
@@ -289,7 +289,7 @@ namespace Player
             boosterShelf.horizontal = false;
             boosterShelf.vertical = true;
             boosterShelf.viewport = (RectTransform)boosterShelfImage.transform;
-            boosterShelfImage.gameObject.AddComponent<ViewportClip>();
+            boosterShelfImage.gameObject.AddComponent<RectMask2D>();
             int boosterCount = GameAssets.ShapeBlockList != null && GameAssets.ShapeBlockList.BoosterBlocks != null && GameAssets.ShapeBlockList.BoosterBlocks.Count > 0
                 ? GameAssets.ShapeBlockList.BoosterBlocks.Count : 5;
             Vector2 boosterCardSize = GameAssets.BoosterCardPrefab != null ? ((RectTransform)GameAssets.BoosterCardPrefab.transform).rect.size : new Vector2(1000f, 220f);
@@ -335,7 +335,7 @@ namespace Player
             saplingShelf.horizontal = false;
             saplingShelf.vertical = true;
             saplingShelf.viewport = (RectTransform)saplingShelfImage.transform;
-            saplingShelfImage.gameObject.AddComponent<ViewportClip>();
+            saplingShelfImage.gameObject.AddComponent<RectMask2D>();
             var saplingContentGo = Ui.Node("SaplingShelfContent", saplingShelfImage.transform, 0, 0, 0, panelH - 20f);
             var saplingContent = (RectTransform)saplingContentGo.transform;
             saplingContent.anchorMin = new Vector2(0f, 1f);
@@ -727,35 +727,6 @@ namespace Player
 
         void Start() => Apply();
         void LateUpdate() => Apply();
-    }
-
-    /// <summary>
-    /// What a mask on a scroll view's viewport does for input: graphics of the content that lie
-    /// wholly outside the viewport take no presses (they are clipped away), so cards scrolled
-    /// past the shelf or fields scrolled past the field view don't cover what is drawn there.
-    /// Each graphic's own raycastTarget is kept and given back when it comes into view.
-    /// </summary>
-    public class ViewportClip : MonoBehaviour
-    {
-        readonly Dictionary<Graphic, (bool own, bool set)> states = new Dictionary<Graphic, (bool own, bool set)>();
-
-        public void Clip()
-        {
-            var view = ((RectTransform)transform).WorldRect;
-            foreach (var g in GetComponentsInChildren<Graphic>(true))
-            {
-                if (g.transform == transform || !(g.transform is RectTransform rt)) continue;
-                bool own = g.raycastTarget;
-                if (states.TryGetValue(g, out var st) && g.raycastTarget == st.set) own = st.own;
-                bool set = own && rt.WorldRect.Overlaps(view);
-                g.raycastTarget = set;
-                states[g] = (own, set);
-            }
-            foreach (var dead in states.Keys.Where(k => k == null).ToList()) states.Remove(dead);
-        }
-
-        void Start() => Clip();
-        void LateUpdate() => Clip();
     }
 
     /// <summary>

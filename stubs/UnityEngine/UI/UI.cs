@@ -257,6 +257,9 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : MonoBehaviour { }
 
+    /// <summary>Clips its children to its rect: outside it they take no presses.</summary>
+    public class RectMask2D : MonoBehaviour { }
+
     /// <summary>The event system's input module: press, click and drag from the pointer feed.</summary>
     public static class EventSystemCore
     {
@@ -270,7 +273,8 @@ namespace UnityEngine.UI
         public static Graphic RaycastTop(Vector2 p)
             => Engine.AllObjects().Where(g => g.activeInHierarchy)
                 .Select(g => g.GetComponent<Graphic>())
-                .Where(gr => gr != null && gr.enabled && gr.raycastTarget && gr.transform is RectTransform rt && rt.WorldRect.Contains(p))
+                .Where(gr => gr != null && gr.enabled && gr.raycastTarget && gr.transform is RectTransform rt && rt.WorldRect.Contains(p)
+                    && gr.GetComponentsInParent<RectMask2D>().All(m => !m.enabled || ((RectTransform)m.transform).WorldRect.Contains(p)))
                 .LastOrDefault();
 
         internal static void Process()
