@@ -214,17 +214,13 @@ namespace Player
             Ui.Set(sliderMenu, "_velocityFreeScroll", 80f);
 
             var generator = fieldView.AddComponent<GameBoardGenerator>();
-            GameBoard board0 = null;
-            if (GameAssets.BoardPrefab != null)
-            {
-                board0 = Object.Instantiate(GameAssets.BoardPrefab, fieldContent);
-                board0.name = "GameBoard0";
-                ((RectTransform)board0.transform).sizeDelta = new Vector2(fs, fs);
-            }
+            GameBoard board0 = Object.Instantiate(GameAssets.BoardPrefab, fieldContent);
+            board0.name = "GameBoard0";
+            ((RectTransform)board0.transform).sizeDelta = new Vector2(fs, fs);
             FieldStack.Arrange(fieldContent, fs);
             Ui.Set(generator, "gameBoardPrefab", GameAssets.BoardPrefab);
             Ui.Set(generator, "gameBoardParent", fieldContent);
-            Ui.Set(generator, "gameBoardList", board0 != null ? new List<GameBoard> { board0 } : new List<GameBoard>());
+            Ui.Set(generator, "gameBoardList", new List<GameBoard> { board0 });
             Ui.Set(generator, "scrollRect", (RectTransform)fieldView.transform);
             Ui.Set(generator, "sliderMenu", sliderMenu);
             generator.GarbageConfig = GameAssets.GarbageConfig;

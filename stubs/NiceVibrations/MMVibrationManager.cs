@@ -1,5 +1,5 @@
 // Stand-in for the MoreMountains.NiceVibrations haptics package (a device feature): each haptic
-// is printed so a run shows it, and counted.
+// is printed so a run shows it.
 using System;
 
 namespace MoreMountains.NiceVibrations
@@ -8,11 +8,7 @@ namespace MoreMountains.NiceVibrations
 
     public static class MMVibrationManager
     {
-        public static int HapticCount;
         public static void Haptic(HapticTypes type)
-        {
-            HapticCount++;
-            Console.WriteLine("[haptic] " + type);
-        }
+            => Console.WriteLine("[haptic] " + type);
     }
 }

@@ -98,7 +98,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
-        public SceneManagement.Scene sceneOf => scene;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy
         {

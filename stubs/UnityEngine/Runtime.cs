@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
 
         internal static void Advance(float dt)
         {
@@ -51,9 +50,8 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate = 30;
-        /// <summary>The URLs opened, newest last (printed as well).</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-        public static void OpenURL(string url) { OpenedUrls.Add(url); Console.WriteLine("[OpenURL] " + url); }
+        /// <summary>No browser here: the URL is printed.</summary>
+        public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
         public static void Quit() => Console.WriteLine("[Application.Quit]");
     }
 
