@@ -1756,7 +1756,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         /// position by position.
         /// </summary>
         public List<Block> BlockMatrixList;
-        public List<Block> BoosterBlock;
+        public List<Block> BoosterBlock = new List<Block>();
         public bool IsBoosterSaveInfo, IsTap;
 
     }
