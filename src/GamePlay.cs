@@ -932,10 +932,13 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     IEnumerator cr_stopSpeed(int gameBoardId, int shapeIndex)
     {
         // The tap speed-up lasts 0.5 s, after which the animation speed goes back to 1.
+        TempShapeInforamtion tappedShape = TempGameBoardInfoList[gameBoardId].SaveSetShapeList[shapeIndex];
         yield return new WaitForSeconds(0.5f);
 
-        // The indexes are captured when the coroutine starts. Removing a placement before it ends
-        // would point them at a different entry.
+        // The entry is found again after the wait, as a move or removal shifts the indexes. A
+        // placement removed or moved meanwhile is left alone.
+        shapeIndex = TempGameBoardInfoList[gameBoardId].SaveSetShapeList.IndexOf(tappedShape);
+        if (shapeIndex == -1) yield break;
         TempGameBoardInfoList[gameBoardId].SaveSetShapeList[shapeIndex].IsTap = false;
         for (int j = 0; j < TempGameBoardInfoList[gameBoardId].SaveSetShapeList[shapeIndex].BlockMatrixList.Count; j++)
         {
