@@ -300,9 +300,9 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         minYPosition = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetBlockList[0].transform.position).y;
         maxYPosition = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetBlockList[0].transform.position).y;
 
-        for (int i = 0; i < GameBoardList[0].GetBlockList.Count; i++)
+        for (int i = 0; i < GameBoardList[0].GetAllBlockList.Count; i++)
         {
-            Vector3 temp = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetBlockList[i].transform.position);
+            Vector3 temp = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetAllBlockList[i].transform.position);
 
             if (temp.x < minXPosition)
             {

@@ -88,7 +88,7 @@ namespace Tests
         [Fact]
         public void Job04_MoveCrop_DropOutsideRemovesIt()
         {
-            var s = P.Screens(P.Fresh("wait 0.3; " + P.Clear11 + P.Plant11 + "drag 370 1170 200 1170; screen; drag 200 1170 600 300; wait 0.6; screen"));
+            var s = P.Screens(P.Fresh("wait 0.3; " + P.Clear11 + P.Plant11 + "drag 370 1170 200 1170; drag 200 1170 540 1340; screen; drag 200 1170 600 300; wait 0.6; screen"));
             Assert.Equal("carrot@200,1170", P.At(s[1], "image Crop"));
             Assert.Equal("", P.At(s[2], "image Crop"));
             Assert.Equal("1/1", P.Text(s[2], "SaplingCount"));
