@@ -1647,6 +1647,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 currentShape = null;
             }
         }
+        currentShape = null;
     }
 
     #endregion
