@@ -185,10 +185,6 @@ public class ShapeInfoPrefab : MonoBehaviour
 
         SaplingNameText.text = shapeNameString;
 
-        // SetIncome adds DefaultIncomePerSecond to CurrentIncomePerSecond when CurrentLevelUp
-        // exceeds 1, and the label then shows the updated value.
-        SetIncome();
-
         Numerics.UnityBigInteger incomeBigInt = new Numerics.UnityBigInteger(shapeInfo.ShapeBlockInfo.CurrentIncomePerSecond);
         SaplingIncomPerSecondText.text = "+" + incomeBigInt.Short;
 

@@ -129,7 +129,8 @@ namespace Tests
         [Fact]
         public void Job08_CardLevelUp_PaysRaisesIncomeAndCap_LockedCardOpens()
         {
-            var s = P.Screens(P.Fresh("wait 0.3; " + P.Clear11 + P.Plant11 + "wait 6.2; screen; click LevelUpButton; screen; menu PlayerData TestAddMoney; "
+            var data = PlayerRun.NewData();
+            var s = P.Screens(P.Run(data, "wait 0.3; " + P.Clear11 + P.Plant11 + "wait 6.2; screen; click LevelUpButton; screen; menu PlayerData TestAddMoney; "
                 + P.Times(8, "click LevelUpButton") + "screen; " + P.LevelUp + "screen"));
             Assert.Equal(new[] { "10", "10" }, P.Texts(s[1], "MoneyText", "LevelUpCost"));
             P.Has(s[1], "button LevelUpButton on @900,440");
@@ -138,6 +139,7 @@ namespace Tests
             Assert.Equal(new[] { "1/2", "+55", "10 lvl" }, P.Texts(s[3], "SaplingCount", "SaplingIncome", "LevelProgressText"));
             P.Has(s[4], "text SaplingName \"Potato\" @560,260");
             Assert.DoesNotContain("Reach level 2 to unlock", s[4]);
+            Assert.Equal("+55", P.Text(P.Run(data, "wait 0.2; screen SaplingShelf"), "SaplingIncome", true));   // kept as paid for after a restart
         }
 
         [Fact]
