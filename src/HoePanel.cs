@@ -108,6 +108,7 @@ public class HoePanel : MonoBehaviour
 
 		UpdateInformation();
 		PlayerData.Instance.HoeBaseDamageInfo = hoeBaseDamage;
+		GameBoardGenerator.Instance.SaveGame();
 	}
 
 	private void ChanceCriticalHitUpgrade() {
@@ -134,6 +135,7 @@ public class HoePanel : MonoBehaviour
 		
 		UpdateInformation();
 		PlayerData.Instance.HoeCriticalHitInfo = hoeCriticalHit;
+		GameBoardGenerator.Instance.SaveGame();
 	}
 
 	private void MultiCriticalUpgrade() {
@@ -153,5 +155,6 @@ public class HoePanel : MonoBehaviour
 		
 		UpdateInformation();
 		PlayerData.Instance.HoeMultiCriticalHitInfo = hoeMultiCriticalHit;
+		GameBoardGenerator.Instance.SaveGame();
 	}
 }

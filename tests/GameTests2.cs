@@ -89,12 +89,12 @@ public class GameTests2Saved
         Assert.Contains(G2.T(r, "HealthText")[0], new[] { $"{hp - dmg}/80", $"{hp - 2 * dmg}/80" }); // or a critical hit
     }
 
-    [Fact] // hoe upgrades are kept by the next save (here the card upgrade's)
+    [Fact]
     public void Restart_HoeUpgrades()
     {
         var d = G2.Done();
-        var o = G2.R(d, "wait 0.5; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; click TabSaplingsButton; click LevelUpButton; quit");
-        var r = G2.R(d, "wait 0.2; screen HoePanel");
+        var o = G2.R(d, "wait 0.5; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; screen MoneyText; quit");
+        var r = G2.R(d, "wait 0.2; screen HoePanel; screen MoneyText");
         Assert.Contains("text BaseDamageLevelText \"Lvl. 2\"", o);
         Assert.Equal(Out.Lines(o, "text ").Select(l => l.Split('@')[0]), Out.Lines(r, "text ").Select(l => l.Split('@')[0]));
     }
