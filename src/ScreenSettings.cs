@@ -70,6 +70,7 @@ public class ScreenSettings : ScreenGUI
     private void ChangeVibration() // метод для кнопки, переключение режима вибрации
     {
         PlayerData.Instance.IsVibrationActive = !PlayerData.Instance.IsVibrationActive;
+        PlayerPrefs.SetInt("IsVibrationActive", PlayerData.Instance.IsVibrationActive ? 1 : 0);
         PlayerData.Instance.Vibration();
         UpdateInformation();
     }

@@ -196,7 +196,8 @@ public class GameTests2Screens
     [Fact]
     public void Job20_Vibration_OnlyWhileEnabled()
     {
-        var o = G2.R(G2.Done(), "wait 0.5; tap 880 1510; screen LevelText; click SettingsButton; click VibrationButton; click SettingsCloseButton; wait 0.6; "
+        var d = G2.Done(); // switched off, it stays off after a restart
+        var o = G2.R(d, "wait 0.5; tap 880 1510; screen LevelText; click SettingsButton; click VibrationButton; click SettingsCloseButton; quit") + G2.R(d, "wait 0.6; "
             + "tap 880 1510; click TabHoeButton; screen LevelText; click SettingsButton; click VibrationButton; screen LevelText; click SettingsCloseButton");
         Assert.Equal(new[] { 1, 1, 1, 1 }, o.Split("text LevelText").Select(p => Out.Lines(p, "[haptic] MediumImpact").Length));
     }
