@@ -274,7 +274,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         {
             // Only the current board's cells keep their colliders, so the drag raycast can hit
             // cells of that board only.
-            bool enableBoxCollider = GameBoardList[i].GetGameBoardId() == CurrentGameBoardId;
+            bool enableBoxCollider = GameBoardList[i].GetGameBoardId() == CurrentGameBoardId && GameBoardList[i].GetGameBoardId() * 15 <= PlayerData.Instance.Level;
 
             for (int j = 0; j < GameBoardList[i].GetAllBlockList.Count; j++)
             {

@@ -131,9 +131,11 @@ public class GameTests2Saved
         var d = G2.Done();
         G2.SetPref(d, "GlobalLevel", "i14");
         string all = string.Concat(Enumerable.Range(0, 25).Select(i => $"tap {200 + 170 * (i % 5)} {1510 - 170 * (i / 5)}; "));
-        var o = G2.R(d, "wait 0.5; scroll FieldView 0.8; wait 2; screen GameBoard(Clone); " + all + "screen HealthBar; scroll FieldView 0; wait 2; "
+        string plant = string.Concat(Enumerable.Range(0, 20).Select(i => $"drag 150 440 {200 + 170 * (i % 5)} {1340 - 170 * (i / 5)}; ")); // a carrot onto rows 0-3
+        var o = G2.R(d, "wait 0.5; scroll FieldView 0.8; wait 2; screen GameBoard(Clone); " + all + plant + "screen HealthBar; screen GameBoard(Clone); scroll FieldView 0; wait 2; "
             + "menu PlayerData TestAddExp; click GlobalLevelUpButton; wait 3.1; click LevelUpTakeButton; wait 0.5; screen NewFieldHint; quit");
         Out.InOrder(o, "FieldImage sprite=field_meadow @540,1170", "UnlockLevelText \"Reach level 15 to open the field\" @540,1170", "no active object HealthBar", "NewFieldHintText \"New field");
+        Assert.DoesNotContain("Crop0(Clone)", o); // the locked field took none
         var cell = Regex.Match(o, @"BlockImage sprite=garbage(\d) @(\d+),(\d+)").Groups; // a rubbish cell of field 1
         var r = G2.R(d, $"wait 0.5; scroll FieldView 0.5; wait 2; screen FieldContent; tap {cell[2]} {cell[3]}; screen HealthText");
         Out.InOrder(r, "UnlockLevelText \"Reach level 30", "FieldImage sprite=field_meadow @540,1170", "FieldImage sprite=field_default @540,270");
