@@ -102,8 +102,7 @@ namespace Tests
                 + "screen; tap 150 190; screen; tap 150 190; screen"));
             Assert.Equal(new[] { "potato@150,258 potato@218,258", "potato@150,258 potato@150,190", "potato@150,258 potato@218,258" }, s.Skip(1).Select(p => P.At(p, "image Icon sprite=potato")));
             Assert.Equal("i1", P.Prefs(data, "IsAllowShapeRotate")[0]);
-            P.SetPref(data, "LastGameTime", P.Now(0));   // no time away: no offline popup
-            Assert.Equal("potato@150,258 potato@150,190", P.At(P.Run(data, "wait 0.2; tap 150 190; screen SaplingShelf"), "image Icon sprite=potato"));   // after a restart with a crop
+            Assert.Equal("potato@150,258 potato@150,190", P.At(P.Run(data, "wait 3.1; click OfflineTakeButton; tap 150 190; screen SaplingShelf"), "image Icon sprite=potato"));   // after a restart (popup taken)
         }
 
         [Fact]

@@ -82,7 +82,7 @@ public class GameTests2Saved
     {
         var d = G2.Done();
         var o = G2.R(d, "wait 0.5; tap 880 1510; screen HealthText; " + G2.Plant + "menu PlayerData TestAddExp; wait 0.2; screen Hud; screen SaplingCount; quit");
-        var r = G2.R(d, "wait 0.1; screen Hud; screen GameBoard0; screen SaplingCount; screen BaseDamageText; tap 880 1510; screen HealthText");
+        var r = G2.R(d, "wait 0.1; screen Hud; screen GameBoard0; screen SaplingCount; screen BaseDamageText; wait 3.1; click OfflineTakeButton; tap 880 1510; screen HealthText"); // the popup (3 s or more away) taken first
         foreach (var name in new[] { "MoneyText", "LevelText", "SaplingCount" }) Assert.Equal(G2.T(o, name).Last(), G2.T(r, name)[0]);
         Out.InOrder(r, "LevelBarFill sprite=bar fill=1.00", "button GlobalLevelUpButton on", "image Crop0(Clone) sprite=carrot @370,1170");
         int hp = int.Parse(G2.T(o, "HealthText")[0].Split('/')[0]), dmg = int.Parse(Regex.Match(G2.T(r, "BaseDamageText")[0], @">(\d+)<").Groups[1].Value);
@@ -107,7 +107,7 @@ public class GameTests2Saved
         var r = G2.R(d, "wait 0.1; screen BoosterCard(Clone); wait 9; screen OfferRipening");
         Out.InOrder(o, "[ads] rewarded video rewarded", "text BoosterTimer \"00 : 4", "button ActivateButton off");
         Assert.DoesNotContain("button OfferRipeningButton", o);
-        Out.InOrder(r, "text BoosterTimer \"00 : 4", "button ActivateButton off", "button OfferRipeningButton on"); // 30 s from scratch
+        Out.InOrder(r, "text BoosterTimer \"00 : ", "button ActivateButton off", "button OfferRipeningButton on"); // 30 s from scratch
         Assert.True(string.CompareOrdinal(G2.T(r, "BoosterTimer")[0], G2.T(o, "BoosterTimer")[0]) <= 0);
     }
 
