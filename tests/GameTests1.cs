@@ -174,10 +174,10 @@ namespace Tests
             Assert.Equal("sprayer_used@200,1510 sprayer_used@200,1340", P.At(s[1], "image BackCell"));   // faces up: the crop at (0,0)
             Assert.InRange(P.Fill(s[2], "Ripening") - P.Fill(s[1], "Ripening"), 0.34f, 0.46f);   // 0.6 s at x2 of 3 s
             Assert.Equal("sprayer_used@200,1340 sprayer_used@370,1340", P.At(s[3], "image BackCell"));   // turned to the right
-            P.SetPref(data, "CurrentTimeSprayer", "f3");
-            P.SetPref(data, "CurrentTimeScarecrow", "f3");   // placed at (2,0): it faces no cell
+            P.SetPref(data, "CurrentTimeSprayer", "f20");   // far more than a start takes: it runs out in play
+            P.SetPref(data, "CurrentTimeScarecrow", "f20");   // placed at (2,0): it faces no cell
             P.SetPref(data, "LastGameTime", P.Now(0));   // no time away: no offline popup
-            var o = P.Run(data, "wait 0.2; click TabBoostersButton; wait 3.5; screen");
+            var o = P.Run(data, "wait 0.2; click TabBoostersButton; wait 20.5; screen");
             Assert.DoesNotMatch("SprayerAnimation|ScarecrowAnimation", o);
             P.Has(P.Card(o, "sprayer"), "image LockPanel", "text BoosterTimer \"01 : 00\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
             P.Has(P.Card(o, "scarecrow"), "text BoosterTimer \"01 : 30\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
