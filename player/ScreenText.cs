@@ -1,5 +1,5 @@
 // The player's text rendering of the screen: every active text, button (with its interactable
-// state), image with a sprite or a fill, and animator state, each with its screen point
+// state and sprite), image with a sprite or a fill, and animator state, each with its screen point
 // (pixels, origin bottom-left), in drawing order.
 using System.Globalization;
 using System.IO;
@@ -30,7 +30,7 @@ namespace Player
             {
                 var button = g.GetComponent<Button>();
                 if (button != null && button.enabled)
-                    output.WriteLine($"button {g.name} {(button.interactable ? "on" : "off")} {P(g.transform)}");
+                    output.WriteLine($"button {g.name} {(button.interactable ? "on" : "off")} {P(g.transform)}{(button.image?.sprite != null ? " sprite=" + button.image.sprite.name : "")}");
                 var text = g.GetComponent<Text>();
                 if (text != null && text.enabled && text.text.Length > 0)
                     output.WriteLine($"text {g.name} \"{text.text.Replace("\n", "\\n")}\" {P(g.transform)}");

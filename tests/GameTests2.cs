@@ -174,7 +174,7 @@ public class GameTests2Screens
     {
         var o = G2.R(G2.Done(), "wait 0.5; click SettingsButton; screen SettingsScreen; click PrivacyPolicyButton; click RussianButton; screen SettingsScreenTitle; "
             + "screen TabHoeButton; click EnglishButton; screen SettingsScreenTitle; screen TabHoeButton; click SettingsCloseButton; screen SettingsScreen");
-        Out.InOrder(o, "button VibrationButton on", "button SettingsCloseButton on", "[OpenURL] https://example.com/privacy", "\"Настройки\"", "TabHoeButtonLabel \"Мотыга\"", "\"Settings\"", "TabHoeButtonLabel \"Hoe\"", "no active object SettingsScreen");
+        Out.InOrder(o, "button VibrationButton on @790,1160 sprite=vibration_off", "button SettingsCloseButton on", "[OpenURL] https://example.com/privacy", "\"Настройки\"", "TabHoeButtonLabel \"Мотыга\"", "\"Settings\"", "TabHoeButtonLabel \"Hoe\"", "no active object SettingsScreen");
     }
 
     [Fact]
