@@ -185,7 +185,7 @@ public class GameTests2Screens
             + "click MainScreenCloseButton; wait 0.3; click PauseSettingsButton; wait 0.6; click RateButton; wait 0.3; click SettingsPopupCloseButton; wait 0.3; "
             + "screen SettingsPopupTitle; click SettingsPopupCloseButton; wait 0.3; click ResumeButton; click PauseButton; screen PauseScreen; wait 0.3; click PauseButton; "
             + "click PauseHelpButton; wait 0.6; screen HelpPopup; click HelpCloseButton; wait 0.3; screen LevelText; screen Menus; click ResumeButton; screen PauseScreen");
-        Out.InOrder(o, "button ResumeButton on", "button PauseHelpButton on", "SelectModeScreenTitle", "SelectModeScreenTitle \"Select mode\" @540,1280", "SelectModeScreenTitle", "no active object SelectModeScreen",
+        Out.InOrder(o, "[sound] ButtonClick", "button ResumeButton on", "button PauseHelpButton on", "[sound] ButtonClick", "SelectModeScreenTitle", "SelectModeScreenTitle \"Select mode\" @540,1280", "SelectModeScreenTitle", "no active object SelectModeScreen",
             "SettingsPopupTitle", "no active object PauseScreen", "button HelpCloseButton on", "no active object PauseScreen"); // Close refused 0.3 s after Rate, Pause 0.3 s after Close
         var ys = Out.Lines(o, "text SelectModeScreenTitle").Select(l => int.Parse(l.Split(',').Last())).ToArray();
         Assert.True(ys[0] < 1280 && ys[2] is < 1280 and > 960, string.Join(" ", ys)); // scaling in, scaling away

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's (UnityEngine) scene-side components: Input (fed by the console
 // player), Camera (orthographic), Canvas, Physics2D point hits on BoxCollider2D, Animator
-// (records triggers and bools), ParticleSystem (counts emits), audio, and the WWW download.
+// (records triggers and bools), ParticleSystem (counts emits), audio (sounds printed), and the WWW download.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,9 +151,10 @@ namespace UnityEngine
         public float volume = 1;
         public bool mute, loop;
         public bool isPlaying { get; private set; }
-        public int PlayCount;
-        public void Play() { isPlaying = true; PlayCount++; }
-        public void PlayOneShot(AudioClip c) => PlayCount++;
+        public void Play() { isPlaying = true; Heard(clip); }
+        public void PlayOneShot(AudioClip c) => Heard(c);
+        /// <summary>No speaker here: each sound played is printed with its clip's name.</summary>
+        static void Heard(AudioClip c) { if (c != null) Console.WriteLine("[sound] " + c.name); }
         public void Stop() => isPlaying = false;
     }
 
