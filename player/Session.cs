@@ -85,6 +85,7 @@ namespace Player
                     case "screen": ScreenText.Print(output, a.Length > 1 ? a[1] : null); break;
                     case "quit":
                         Engine.Focus(false);
+                        PlayerPrefs.Save();   // the engine writes the prefs when the application quits
                         Quitted = true;
                         break;
                     default: output.WriteLine("unknown command " + a[0]); break;

@@ -43,6 +43,7 @@ namespace Tests
                 "Download finished", "[ads] banner created " + Id + "1 SmartBanner full-width x 50 at Bottom", "[ads] interstitial loaded " + Id + "2",
                 "[ads] rewarded video loaded " + Id + "3", "text GMALoggerConsole \"[Downloader.DownloadCoroutine] Download file");
             Assert.Equal(File.ReadAllText(Path.Combine(Server.Dir, "AdsSettings.xml")), File.ReadAllText(Path.Combine(data, "Files", "AdsSettings.xml")));
+            Assert.Contains("Ads.showTopBanner2\ti0", File.ReadAllText(Path.Combine(data, "playerprefs.txt")));   // the prefs written at quit
         }
 
         [Fact]
