@@ -229,8 +229,10 @@ namespace UnityEngine
         internal bool awoken, started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
+        /// <summary>Refused, with an error logged, on an object not active in the hierarchy, as in the engine.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (!go.activeInHierarchy) { Debug.LogError("StartCoroutine refused: " + name + " is not active in the hierarchy"); return null; }
             var co = new Coroutine(this, routine);
             coroutines.Add(co);
             co.Step();
