@@ -60,6 +60,7 @@ namespace Player
                     case "click":
                         var button = Engine.AllObjects().Where(g => g.name == a[1] && g.activeInHierarchy).Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
                         if (button == null) output.WriteLine("no active button " + a[1]);
+                        else if (EventSystemCore.RaycastTop(((RectTransform)button.transform).WorldRect.center)?.GetComponentInParent<Button>() != button) output.WriteLine("button " + a[1] + " is covered");
                         else if (!button.IsInteractable()) output.WriteLine("button " + a[1] + " is not interactable");
                         else Engine.Guard(() => button.Press());
                         Frames(1);

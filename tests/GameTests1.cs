@@ -204,7 +204,7 @@ namespace Tests
         [Fact]
         public void Placement_RefusesRubbishFilledCellBoardEdge_SaplingAtMaxWontLift()
         {
-            var s = P.Screens(P.Run(P.Skipped(), "wait 0.3; menu PlayerData TestAddMoney; " + P.Times(20, "click BaseDamageUpgradeButton") + "tap 370 1170; tap 880 1510; tap 710 1510; "
+            var s = P.Screens(P.Run(P.Skipped(), "wait 0.3; menu PlayerData TestAddMoney; click TabHoeButton; " + P.Times(20, "click BaseDamageUpgradeButton") + "click TabSaplingsButton; tap 370 1170; tap 880 1510; tap 710 1510; "
                 + "drag 150 440 370 1170; screen; drag 150 440 370 1000; screen; drag 150 190 200 1000; drag 150 190 880 1340; screen; drag 150 190 710 1340; screen; drag 150 440 200 1340; screen"));
             Assert.Equal(new[] { "", "carrot@370,1170", "carrot@370,1170" }, s[1..4].Select(p => P.At(p, "image Crop")));   // rubbish; cleared (2,1); potato onto filled (2,1), over the edge (0,4)
             Assert.Equal("potato@710,1510 potato@880,1510 carrot@370,1170", P.At(s[4], "image Crop"));                        // potato onto cleared (0,3)+(0,4)
@@ -243,7 +243,7 @@ namespace Tests
         [Fact] // buttons follow the money after a purchase too
         public void HoeUpgradeButton_OffWhenTheNextCostIsUnaffordable()
         {
-            var o = P.Run(P.Skipped(), "wait 0.3; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; " + P.Times(3, "click CriticalMultiplierUpgradeButton")
+            var o = P.Run(P.Skipped(), "wait 0.3; click TabHoeButton; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; " + P.Times(3, "click CriticalMultiplierUpgradeButton")
                 + "screen HoePanel; click CriticalMultiplierUpgradeButton; screen");
             P.Has(o, "button CriticalMultiplierUpgradeButton off", "button CriticalMultiplierUpgradeButton is not interactable");
             Assert.Equal("Lvl. 4", P.Text(o, "CriticalMultiplierLevelText"));

@@ -93,7 +93,7 @@ public class GameTests2Saved
     public void Restart_HoeUpgrades()
     {
         var d = G2.Done();
-        var o = G2.R(d, "wait 0.5; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; click TabSaplingsButton; click LevelUpButton; quit");
+        var o = G2.R(d, "wait 0.5; click TabHoeButton; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; click TabSaplingsButton; click LevelUpButton; quit");
         var r = G2.R(d, "wait 0.2; screen HoePanel");
         Assert.Contains("text BaseDamageLevelText \"Lvl. 2\"", o);
         Assert.Equal(Out.Lines(o, "text ").Select(l => l.Split('@')[0]), Out.Lines(r, "text ").Select(l => l.Split('@')[0]));
@@ -157,15 +157,14 @@ public class GameTests2Screens
         Assert.Contains(G2.N(o, "MoneyText")[1] - G2.N(o, "MoneyText")[0], new[] { 300, 305 });
     }
 
-    [Fact]
-    public void Job32_ScreenManager_PopupsOnTop_ScreenHidesOthers()
+    [Fact] // no tap reaches a button under a popup, so the screen comes from the game: the offline income on regaining focus
+    public void Job32_ScreenManager_PopupOnTop_ScreenHidesOthers()
     {
-        var o = G2.R(G2.Done(), "wait 0.5; click SettingsButton; menu PlayerData TestAddExp; click GlobalLevelUpButton; screen Screens; screen LevelText; "
-            + "wait 82; click Cockroach; screen Screens");
-        var parts = o.Split("text LevelText");
-        Out.InOrder(parts[0], "LevelUpScreenTitle", "SettingsScreenTitle");
-        Assert.Contains("RavenScreenTitle", parts[1]);
-        Assert.DoesNotContain("LevelUpScreenTitle", parts[1]);
+        var d = G2.Done(); // no crop at start, so no offline popup then
+        G2.SetPref(d, "LastGameTime", "s" + DateTime.Now.AddMinutes(-10).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        var parts = G2.R(d, "wait 0.5; " + G2.Plant + "click SettingsButton; screen Screens; screen LevelText; focus on; screen Screens").Split("text LevelText");
+        Assert.Contains("SettingsScreenTitle", parts[0]);
+        Assert.Contains("OfflineIncomeScreenTitle", parts[1]);
         Assert.DoesNotContain("SettingsScreenTitle", parts[1]);
     }
 
