@@ -98,9 +98,9 @@ namespace Player
             var playerData = playerDataGo.AddComponent<PlayerData>();
             playerData.GetFieldConfig = GameAssets.FieldConfig;
             playerData.shapeBlockListConfig = GameAssets.ShapeBlockList;
-            Ui.Set(playerData, "isClearStart", false);
-            playerData.IsDeveloperMode = false;
-            playerData.IsNoAds = false;
+            Ui.Set(playerData, "isClearStart", options.ClearStart);
+            playerData.IsDeveloperMode = options.DeveloperMode;
+            playerData.IsNoAds = options.NoAds;
 
             var cameraGo = new GameObject("Main Camera");
             cameraGo.tag = "MainCamera";

@@ -14,7 +14,7 @@ namespace Player
             catch (ArgumentException e)
             {
                 Console.Error.WriteLine(e.Message);
-                Console.Error.WriteLine("usage: Player [--scene N] [--data DIR] [--screen WxH] [--ads-url URL] [--ads-image-url URL]");
+                Console.Error.WriteLine("usage: Player [--scene N] [--data DIR] [--screen WxH] [--ads-url URL] [--ads-image-url URL] [--no-ads] [--developer-mode] [--clear-start]");
                 return 2;
             }
             var session = new Session(options, Console.Out);
@@ -32,6 +32,8 @@ namespace Player
         public string Data;
         public int Width = 1080, Height = 1920;
         public string AdsUrl = "", AdsImageUrl = "";
+        /// <summary>PlayerData's inspector settings IsNoAds, IsDeveloperMode and isClearStart.</summary>
+        public bool NoAds, DeveloperMode, ClearStart;
 
         public static Options Parse(string[] args)
         {
@@ -50,6 +52,9 @@ namespace Player
                         break;
                     case "--ads-url": o.AdsUrl = Next(); break;
                     case "--ads-image-url": o.AdsImageUrl = Next(); break;
+                    case "--no-ads": o.NoAds = true; break;
+                    case "--developer-mode": o.DeveloperMode = true; break;
+                    case "--clear-start": o.ClearStart = true; break;
                     default: throw new ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -36,6 +36,7 @@ namespace Player
         {
             BuildGameScene();
             BuildAdsObjects();
+            if (options.NoAds) Object.FindObjectOfType<AdsController>().NoAds();   // as the game does once ads are off: no banner
         }
         static void BuildAdsTest() => BuildAdsTestScene();
     }

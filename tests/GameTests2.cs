@@ -1,4 +1,4 @@
-// Jobs 13-23 and 32 (scene 0) through the player, and the rules they rest on: save and restart, offline
+// Jobs 13-23, 32 and 33 (scene 0) through the player, and the rules they rest on: save and restart, offline
 // income in whole ripening cycles, the input throttle.
 using System;
 using System.IO;
@@ -223,6 +223,16 @@ public class GameTests2Play
         var r = G2.R(d, "wait 0.2; screen FieldContent; screen LevelProgressText; screen MoneyText; menu PlayerData Clear; quit");
         Out.InOrder(r, "sprite=field_autumn", "sprite=field_meadow", "sprite=field_default", "\"1 lvl\"", "MoneyText \"100aq\"");
         Out.InOrder(G2.R(d, "wait 0.2; screen Hud"), "LoadDefault", "MoneyText \"0\"", "LevelText \"Level 1\"");
+    }
+
+    [Fact] // --no-ads: the booster and the x3 reward come without an ad, and no banner shows
+    public void Job33_NoAds_BoosterAndLevelUpX3WithoutAd()
+    {
+        var o = G2.R(G2.Done(), "wait 4; click TabBoostersButton; click ActivateButton; screen ActivateButton; menu PlayerData TestAddExp; click GlobalLevelUpButton; wait 3.1; "
+            + "click LevelUpTakeX3Button; wait 0.2; screen MoneyText", "--no-ads");
+        Out.InOrder(o, "button ActivateButton off", "text MoneyText \"25.0K\"");
+        Assert.DoesNotContain("[ads] rewarded video opening", o);
+        Assert.DoesNotContain("[ads] banner shown", o);
     }
 
     [Theory]
