@@ -60,6 +60,7 @@ namespace Player
                     case "click":
                         var button = Engine.AllObjects().Where(g => g.name == a[1] && g.activeInHierarchy).Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
                         if (button == null) output.WriteLine("no active button " + a[1]);
+                        else if (EventSystemCore.RaycastTop(((RectTransform)button.transform).WorldRect.center)?.GetComponentInParent<Button>() != button) output.WriteLine("button " + a[1] + " is covered");
                         else if (!button.IsInteractable()) output.WriteLine("button " + a[1] + " is not interactable");
                         else Engine.Guard(() => button.Press());
                         Frames(1);
@@ -85,6 +86,7 @@ namespace Player
                     case "screen": ScreenText.Print(output, a.Length > 1 ? a[1] : null); break;
                     case "quit":
                         Engine.Focus(false);
+                        PlayerPrefs.Save();   // the engine writes the prefs when the application quits
                         Quitted = true;
                         break;
                     default: output.WriteLine("unknown command " + a[0]); break;

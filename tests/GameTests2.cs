@@ -1,4 +1,4 @@
-// Jobs 13-23 and 32 (scene 0) through the player, and the rules they rest on: save and restart, offline
+// Jobs 13-23, 32 and 33 (scene 0) through the player, and the rules they rest on: save and restart, offline
 // income in whole ripening cycles, the input throttle.
 using System;
 using System.IO;
@@ -93,7 +93,7 @@ public class GameTests2Saved
     public void Restart_HoeUpgrades()
     {
         var d = G2.Done();
-        var o = G2.R(d, "wait 0.5; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; screen MoneyText; quit");
+        var o = G2.R(d, "wait 0.5; click TabHoeButton; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; screen MoneyText; quit");
         var r = G2.R(d, "wait 0.2; screen HoePanel; screen MoneyText");
         Assert.Contains("text BaseDamageLevelText \"Lvl. 2\"", o);
         Assert.Equal(Out.Lines(o, "text ").Select(l => l.Split('@')[0]), Out.Lines(r, "text ").Select(l => l.Split('@')[0]));
@@ -159,15 +159,14 @@ public class GameTests2Screens
         Assert.Contains(G2.N(o, "MoneyText")[1] - G2.N(o, "MoneyText")[0], new[] { 300, 305 });
     }
 
-    [Fact]
-    public void Job32_ScreenManager_PopupsOnTop_ScreenHidesOthers()
+    [Fact] // no tap reaches a button under a popup, so the screen comes from the game: the offline income on regaining focus
+    public void Job32_ScreenManager_PopupOnTop_ScreenHidesOthers()
     {
-        var o = G2.R(G2.Done(), "wait 0.5; click SettingsButton; menu PlayerData TestAddExp; click GlobalLevelUpButton; screen Screens; screen LevelText; "
-            + "wait 82; click Cockroach; screen Screens");
-        var parts = o.Split("text LevelText");
-        Out.InOrder(parts[0], "LevelUpScreenTitle", "SettingsScreenTitle");
-        Assert.Contains("RavenScreenTitle", parts[1]);
-        Assert.DoesNotContain("LevelUpScreenTitle", parts[1]);
+        var d = G2.Done(); // no crop at start, so no offline popup then
+        G2.SetPref(d, "LastGameTime", "s" + DateTime.Now.AddMinutes(-10).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        var parts = G2.R(d, "wait 0.5; " + G2.Plant + "click SettingsButton; screen Screens; screen LevelText; focus on; screen Screens").Split("text LevelText");
+        Assert.Contains("SettingsScreenTitle", parts[0]);
+        Assert.Contains("OfflineIncomeScreenTitle", parts[1]);
         Assert.DoesNotContain("SettingsScreenTitle", parts[1]);
     }
 
@@ -176,7 +175,7 @@ public class GameTests2Screens
     {
         var o = G2.R(G2.Done(), "wait 0.5; click SettingsButton; screen SettingsScreen; click PrivacyPolicyButton; click RussianButton; screen SettingsScreenTitle; "
             + "screen TabHoeButton; click EnglishButton; screen SettingsScreenTitle; screen TabHoeButton; click SettingsCloseButton; screen SettingsScreen");
-        Out.InOrder(o, "button VibrationButton on", "button SettingsCloseButton on", "[OpenURL] https://example.com/privacy", "\"Настройки\"", "TabHoeButtonLabel \"Мотыга\"", "\"Settings\"", "TabHoeButtonLabel \"Hoe\"", "no active object SettingsScreen");
+        Out.InOrder(o, "button VibrationButton on @790,1160 sprite=vibration_off", "button SettingsCloseButton on", "[OpenURL] https://example.com/privacy", "\"Настройки\"", "TabHoeButtonLabel \"Мотыга\"", "\"Settings\"", "TabHoeButtonLabel \"Hoe\"", "no active object SettingsScreen");
     }
 
     [Fact]
@@ -187,7 +186,7 @@ public class GameTests2Screens
             + "click MainScreenCloseButton; wait 0.3; click PauseSettingsButton; wait 0.6; click RateButton; wait 0.3; click SettingsPopupCloseButton; wait 0.3; "
             + "screen SettingsPopupTitle; click SettingsPopupCloseButton; wait 0.3; click ResumeButton; click PauseButton; screen PauseScreen; wait 0.3; click PauseButton; "
             + "click PauseHelpButton; wait 0.6; screen HelpPopup; click HelpCloseButton; wait 0.3; screen LevelText; screen Menus; click ResumeButton; screen PauseScreen");
-        Out.InOrder(o, "button ResumeButton on", "button PauseHelpButton on", "SelectModeScreenTitle", "SelectModeScreenTitle \"Select mode\" @540,1280", "SelectModeScreenTitle", "no active object SelectModeScreen",
+        Out.InOrder(o, "[sound] ButtonClick", "button ResumeButton on", "button PauseHelpButton on", "[sound] ButtonClick", "SelectModeScreenTitle", "SelectModeScreenTitle \"Select mode\" @540,1280", "SelectModeScreenTitle", "no active object SelectModeScreen",
             "SettingsPopupTitle", "no active object PauseScreen", "button HelpCloseButton on", "no active object PauseScreen"); // Close refused 0.3 s after Rate, Pause 0.3 s after Close
         var ys = Out.Lines(o, "text SelectModeScreenTitle").Select(l => int.Parse(l.Split(',').Last())).ToArray();
         Assert.True(ys[0] < 1280 && ys[2] is < 1280 and > 960, string.Join(" ", ys)); // scaling in, scaling away
@@ -227,6 +226,16 @@ public class GameTests2Play
         var r = G2.R(d, "wait 0.2; screen FieldContent; screen LevelProgressText; screen MoneyText; menu PlayerData Clear; quit");
         Out.InOrder(r, "sprite=field_autumn", "sprite=field_meadow", "sprite=field_default", "\"1 lvl\"", "MoneyText \"100aq\"");
         Out.InOrder(G2.R(d, "wait 0.2; screen Hud"), "LoadDefault", "MoneyText \"0\"", "LevelText \"Level 1\"");
+    }
+
+    [Fact] // --no-ads: the booster and the x3 reward come without an ad, and no banner shows
+    public void Job33_NoAds_BoosterAndLevelUpX3WithoutAd()
+    {
+        var o = G2.R(G2.Done(), "wait 4; click TabBoostersButton; click ActivateButton; screen ActivateButton; menu PlayerData TestAddExp; click GlobalLevelUpButton; wait 3.1; "
+            + "click LevelUpTakeX3Button; wait 0.2; screen MoneyText", "--no-ads");
+        Out.InOrder(o, "button ActivateButton off", "text MoneyText \"25.0K\"");
+        Assert.DoesNotContain("[ads] rewarded video opening", o);
+        Assert.DoesNotContain("[ads] banner shown", o);
     }
 
     [Theory]
