@@ -168,8 +168,7 @@ namespace UnityEngine
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
-        internal static void CancelInvokes(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == (object)mb && i.method == method);
+        internal static void CancelInvokes(MonoBehaviour mb) => invokes.RemoveAll(i => i.mb == (object)mb);
 
         internal static void QueueDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.time + t));
 
@@ -189,7 +188,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     mb.StopAllCoroutines();
-                    CancelInvokes(mb, null);
+                    CancelInvokes(mb);
                     if (mb.awoken && mb.enabledFlag && mb.go.activeInHierarchy) CallMessage(mb, "OnDisable");
                     if (mb.awoken) CallMessage(mb, "OnDestroy");
                 }
@@ -207,7 +206,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     mb.StopAllCoroutines();
-                    CancelInvokes(mb, null);
+                    CancelInvokes(mb);
                     if (mb.awoken) CallMessage(mb, "OnDestroy");
                 }
                 c.destroyed = true;

@@ -33,38 +33,30 @@ namespace UnityEngine
         public static int width = 1080;
         public static int height = 1920;
         public static int sleepTimeout;
-        public static float dpi = 420;
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "player-data");
         public static string identifier = "com.example.farm";
         public static bool isPlaying = true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate = 30;
         /// <summary>No browser here: the URL is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
-        public static void Quit() => Console.WriteLine("[Application.Quit]");
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
-        public static event Action<string, LogType> Logged;
         static void Write(object message, LogType type)
         {
             string s = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? s : "[" + type + "] " + s);
-            Logged?.Invoke(s, type);
         }
         public static void Log(object message) => Write(message, LogType.Log);
         public static void Log(object message, Object context) => Write(message, LogType.Log);
@@ -72,7 +64,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write(message, LogType.Error);
         public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogException(Exception e) => Write(e, LogType.Exception);
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Log);
     }
 
     public static class PlayerPrefs
@@ -127,7 +118,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
             => Values.TryGetValue(key, out var v) && v[0] == 's' ? v.Substring(1) : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
 
         public static void Save()
@@ -207,10 +197,9 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name ?? "" };
+            => new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
         /// <summary>A blank placeholder sprite of the given name and size (the project ships no art).</summary>
         public static Sprite Blank(string name, int width = 100, int height = 100)
             => new Sprite { texture = new Texture2D(width, height) { name = name }, rect = new Rect(0, 0, width, height), name = name };
@@ -221,7 +210,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute
     {
         public readonly string menuItem;
@@ -233,7 +221,6 @@ namespace UnityEngine
         public int order;
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute
     {
         public Type m_Type;

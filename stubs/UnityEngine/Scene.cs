@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public Vector2 position; public TouchPhase phase; public int fingerId; }
+    public struct Touch { public Vector2 position; public TouchPhase phase; }
 
     public static class Input
     {
@@ -37,10 +37,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? Object.FindObjectOfType<Camera>();
         public bool orthographic = true;
         public float orthographicSize = 5;
-        public Color backgroundColor;
 
         float UnitsPerPixel => orthographicSize * 2f / Screen.height;
 
@@ -64,7 +62,6 @@ namespace UnityEngine
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
         public bool overrideSorting;
-        public Camera worldCamera;
         public static void ForceUpdateCanvases() { }
     }
 
@@ -72,7 +69,6 @@ namespace UnityEngine
     {
         public Vector2 offset;
         internal virtual Rect WorldBounds => new Rect(transform.position.x, transform.position.y, 0, 0);
-        public Bounds bounds { get { var r = WorldBounds; return new Bounds(r.center, r.size); } }
     }
 
     public class BoxCollider2D : Collider2D
@@ -94,7 +90,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -106,7 +101,7 @@ namespace UnityEngine
         {
             var hit = Engine.AllObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled && c.WorldBounds.Contains(origin)).LastOrDefault();
-            return new RaycastHit2D { collider = hit, point = origin };
+            return new RaycastHit2D { collider = hit };
         }
     }
 
@@ -115,30 +110,21 @@ namespace UnityEngine
         /// <summary>Triggers set, in order, and the last value of each bool (the player prints them).</summary>
         public readonly List<string> Triggers = new List<string>();
         public readonly Dictionary<string, bool> Bools = new Dictionary<string, bool>();
-        public float speed = 1;
         public void SetTrigger(string name) => Triggers.Add(name);
-        public void ResetTrigger(string name) => Triggers.Remove(name);
         public void SetBool(string name, bool value) => Bools[name] = value;
-        public bool GetBool(string name) => Bools.TryGetValue(name, out var b) && b;
-        public void Play(string stateName) => Triggers.Add(stateName);
     }
 
     public class ParticleSystem : Component
     {
         /// <summary>Particles emitted so far (no renderer here).</summary>
         public int EmittedCount;
-        public bool isPlaying { get; private set; }
         public void Emit(int count) => EmittedCount += count;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear() => EmittedCount = 0;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 
     public class MeshRenderer : Renderer { }
@@ -149,12 +135,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool mute, loop;
-        public bool isPlaying { get; private set; }
         public int PlayCount;
-        public void Play() { isPlaying = true; PlayCount++; }
+        public void Play() => PlayCount++;
         public void PlayOneShot(AudioClip c) => PlayCount++;
-        public void Stop() => isPlaying = false;
     }
 
     public static class AudioListener
