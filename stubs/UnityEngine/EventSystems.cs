@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public Vector2 screenPosition;
     }
 
     public class BaseEventData { }
@@ -16,14 +15,8 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 pressPosition;
         public RaycastResult pointerCurrentRaycast;
-        public RaycastResult pointerPressRaycast;
-        public GameObject pointerEnter;
     }
 
-    public class EventSystem : MonoBehaviour
-    {
-        public static EventSystem current => FindObjectOfType<EventSystem>();
-    }
+    public class EventSystem : MonoBehaviour { }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the game engine's (UnityEngine.Events) UnityEvent and UnityAction: listener lists
-// invoked in the order they were added.
+// Stand-in for the game engine's UnityEngine.Events (UnityEvent and UnityAction: listener lists
+// invoked in the order they were added), UnityEngine.SceneManagement (scenes by build index,
+// LoadScene, sceneLoaded) and the UnityEngine.Networking namespace.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -12,9 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public int ListenerCount => listeners.Count;
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
     }
 
@@ -22,8 +20,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { foreach (var l in listeners.ToArray()) l(arg0); }
     }
 }
@@ -38,7 +34,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; }
         public string name { get; }
         public Scene(int buildIndex, string name) { this.buildIndex = buildIndex; this.name = name; }
-        public bool IsValid() => name != null;
         public static bool operator ==(Scene a, Scene b) => a.buildIndex == b.buildIndex && a.name == b.name;
         public static bool operator !=(Scene a, Scene b) => !(a == b);
         public override bool Equals(object o) => o is Scene s && s == this;
@@ -51,7 +46,6 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<int, (string name, System.Action build)> scenes = new Dictionary<int, (string, System.Action)>();
         static Scene active;
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => scenes.Count;
 
         public static void Register(int buildIndex, string name, System.Action build) => scenes[buildIndex] = (name, build);
 

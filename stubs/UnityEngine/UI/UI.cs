@@ -15,28 +15,15 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color.a = alpha;
-        public virtual void SetAllDirty() { }
     }
 
-    public class MaskableGraphic : Graphic { public bool maskable = true; }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod;
-        public int fillOrigin;
-        public bool preserveAspect;
         [SerializeField] float fill = 1f;
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
-        public void SetNativeSize()
-        {
-            if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size;
-        }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -44,12 +31,10 @@ namespace UnityEngine.UI
     /// <summary>What the engine's text generator reports after laying out a Text.</summary>
     public class TextGenerator { public int fontSizeUsedForBestFit; }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string content = "";
         public int fontSize = 14;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
         public TextAnchor alignment;
         public virtual string text { get => content; set => content = value ?? ""; }
 
@@ -57,17 +42,8 @@ namespace UnityEngine.UI
         public float preferredWidth => (content.Length == 0 ? 0 : content.Split('\n').Max(l => l.Length)) * fontSize * 0.55f;
         public float preferredHeight => content.Split('\n').Length * fontSize * 1.15f;
 
-        public TextGenerator cachedTextGenerator
-        {
-            get
-            {
-                int size = fontSize;
-                var rt = rectTransform;
-                if (resizeTextForBestFit && rt != null && preferredWidth > 0)
-                    size = Mathf.Clamp((int)(fontSize * rt.rect.width / preferredWidth), resizeTextMinSize, resizeTextMaxSize);
-                return new TextGenerator { fontSizeUsedForBestFit = size };
-            }
-        }
+        /// <summary>No best fit is switched on here, so the size used is the font size.</summary>
+        public TextGenerator cachedTextGenerator => new TextGenerator { fontSizeUsedForBestFit = fontSize };
     }
 
     public static class LayoutUtility
@@ -105,7 +81,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -131,7 +106,6 @@ namespace UnityEngine.UI
         }
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); current = 0; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > current ? options[current].text : ""; }
     }
 
@@ -211,8 +185,7 @@ namespace UnityEngine.UI
 
         public float horizontalNormalizedPosition { get => Get(false); set => Set(false, value); }
         public float verticalNormalizedPosition { get => Get(true); set => Set(true, value); }
-        public Vector2 normalizedPosition { get => new Vector2(Get(false), Get(true)); set { Set(false, value.x); Set(true, value.y); } }
-        public void StopMovement() => velocity = Vector2.zero;
+        public Vector2 normalizedPosition => new Vector2(Get(false), Get(true));
 
         /// <summary>Moves the content by a pointer delta along the allowed axes, clamped to the ends.</summary>
         internal void DragBy(Vector2 delta, float dt)
@@ -290,9 +263,7 @@ namespace UnityEngine.UI
                 dragged = top?.GetComponentsInParent<ScrollRect>().FirstOrDefault(s => s.enabled);
                 if (top != null)
                 {
-                    var data = new PointerEventData { position = pos, pressPosition = pos, pointerCurrentRaycast = new RaycastResult { gameObject = top.gameObject, screenPosition = pos } };
-                    data.pointerPressRaycast = data.pointerCurrentRaycast;
-                    data.pointerEnter = top.gameObject;
+                    var data = new PointerEventData { position = pos, pointerCurrentRaycast = new RaycastResult { gameObject = top.gameObject } };
                     for (var t = top.transform; t != null; t = t.parent)
                     {
                         var handler = t.gameObject.GetComponents<IPointerDownHandler>().FirstOrDefault(h => !(h is Behaviour b) || b.isActiveAndEnabled);
