@@ -29,10 +29,8 @@ namespace DG.Tweening
             running.Add(this);
         }
 
-        public bool IsActive() => running.Contains(this);
         public Tween SetDelay(float seconds) { delay = seconds; return this; }
         public Tween OnComplete(Action action) { onComplete = action; return this; }
-        public void Kill(bool complete = false) { running.Remove(this); if (complete) { apply(1); onComplete?.Invoke(); } }
 
         static void Step(float dt)
         {
@@ -61,18 +59,11 @@ namespace DG.Tweening
             Vector3 from = target.localScale;
             return new Tweener(duration, () => from = target.localScale, k => target.localScale = Vector3.Lerp(from, endValue, k), () => target != null);
         }
-        public static Tweener DOScale(this Transform target, float endValue, float duration) => target.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             float from = target.color.a;
             return new Tweener(duration, () => from = target.color.a, k => { var c = target.color; c.a = Mathf.Lerp(from, endValue, k); target.color = c; }, () => target != null);
         }
-    }
-
-    public static class TweenSettingsExtensions
-    {
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.SetDelay(delay); return t; }
-        public static T OnComplete<T>(this T t, Action action) where T : Tween { t.OnComplete(action); return t; }
     }
 }

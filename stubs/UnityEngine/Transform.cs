@@ -14,7 +14,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentTr; set => SetParent(value); }
+        public Transform parent => parentTr;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform root { get { var t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
@@ -43,7 +43,6 @@ namespace UnityEngine
         public void SetAsLastSibling() { if (parentTr != null) { parentTr.children.Remove(this); parentTr.children.Add(this); } else Engine.MoveRootLast(gameObject); }
         public void SetAsFirstSibling() { if (parentTr != null) { parentTr.children.Remove(this); parentTr.children.Insert(0, this); } }
         public void SetSiblingIndex(int i) { if (parentTr != null) { parentTr.children.Remove(this); parentTr.children.Insert(Mathf.Clamp(i, 0, parentTr.children.Count), this); } }
-        public int GetSiblingIndex() => parentTr != null ? parentTr.children.IndexOf(this) : 0;
 
         public Transform Find(string path)
         {
@@ -74,9 +73,6 @@ namespace UnityEngine
             set => localRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-
         public Vector3 lossyScale => parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale);
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
@@ -87,7 +83,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
 
-        public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
         /// <summary>Moves along the object's own axes, as the engine does by default.</summary>
         public void Translate(Vector3 d) => position = position + rotation * d;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
@@ -133,22 +128,6 @@ namespace UnityEngine
                 var size = new Vector2(pr.width * (anchorMax.x - anchorMin.x) + sizeDelta.x, pr.height * (anchorMax.y - anchorMin.y) + sizeDelta.y);
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => anchored - Vector2.Scale2(sizeDelta, pivot);
-            set { var max = offsetMax; SetOffsets(value, max); }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchored + Vector2.Scale2(sizeDelta, Vector2.one - pivot);
-            set { var min = offsetMin; SetOffsets(min, value); }
-        }
-        void SetOffsets(Vector2 min, Vector2 max)
-        {
-            sizeDelta = max - min;
-            anchored = min + Vector2.Scale2(sizeDelta, pivot);
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
