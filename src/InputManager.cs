@@ -16,7 +16,7 @@ public class InputManager : Singleton<InputManager>
     private float lockedUntil;
 
     /// <summary>
-    /// Same as canInput(delay, true) with the inspector's default window.
+    /// Same as canInput with the inspector's default window.
     /// </summary>
     public bool canInput()
     {
@@ -24,10 +24,9 @@ public class InputManager : Singleton<InputManager>
     }
 
     /// <summary>
-    /// Returns whether input is accepted now. When it is and disableOnCheck is set, input is then
-    /// refused for the next delay seconds; with disableOnCheck false the check leaves the window
-    /// alone. For example, canInput(0.25f, true) at 10.0 s returns true, and any call before
-    /// 10.25 s returns false.
+    /// Returns whether input is accepted now; when it is, input is then refused for the next delay
+    /// seconds. For example, canInput(0.25f, true) at 10.0 s returns true, and any call before
+    /// 10.25 s returns false. Every caller passes true for disableOnCheck.
     /// </summary>
     public bool canInput(float delay, bool disableOnCheck)
     {
@@ -38,11 +37,7 @@ public class InputManager : Singleton<InputManager>
             return false;
         }
 
-        if (disableOnCheck)
-        {
-            lockedUntil = now + Mathf.Max(0f, delay);
-        }
-
+        lockedUntil = now + delay;
         return true;
     }
 }

@@ -16,13 +16,6 @@ public class PopupAnimation : MonoBehaviour
     private Vector3 fullScale = Vector3.one;
     private bool isScaleStored;
 
-    /// <summary>
-    /// Counts open and close calls; a closing tween hides the window only if no later call came in,
-    /// so reopening a closing window keeps it on screen.
-    /// </summary>
-    private int animationVersion;
-    private bool isOpening;
-
     private void StoreScale()
     {
         if (!isScaleStored)
@@ -39,17 +32,8 @@ public class PopupAnimation : MonoBehaviour
     public void OnWindowAdded()
     {
         StoreScale();
-        int version = ++animationVersion;
-        isOpening = true;
-
         transform.localScale = Vector3.zero;
-        transform.DOScale(fullScale, openDuration).OnComplete(() =>
-        {
-            if (version == animationVersion)
-            {
-                isOpening = false;
-            }
-        });
+        transform.DOScale(fullScale, openDuration);
     }
 
     /// <summary>
@@ -59,22 +43,8 @@ public class PopupAnimation : MonoBehaviour
     public void OnWindowRemove()
     {
         StoreScale();
-        int version = ++animationVersion;
-        isOpening = false;
-
         transform.DOScale(Vector3.zero, closeDuration).OnComplete(() =>
         {
-            if (version != animationVersion)
-            {
-                // Reopened meanwhile: the window stays. If its opening tween has already ended,
-                // this tween's last step shrank it, so the full scale is put back.
-                if (!isOpening)
-                {
-                    transform.localScale = fullScale;
-                }
-                return;
-            }
-
             gameObject.SetActive(false);
             transform.localScale = fullScale;
         });
