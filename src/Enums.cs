@@ -76,17 +76,6 @@ public enum GameMode
 /// </summary>
 public enum TutorialStepEnum
 {
-    STEP_0 = 0,
-    STEP_1 = 1,
-    STEP_2 = 2,
-    STEP_3 = 3,
-    STEP_4 = 4,
     STEP_5 = 5,
-    STEP_6 = 6,
-    STEP_7 = 7,
-    STEP_8 = 8,
     STEP_9 = 9,
-    STEP_10 = 10,
-    STEP_11 = 11,
-    STEP_12 = 12,
 }
