@@ -258,14 +258,6 @@ namespace Numerics
         {
             return leftSide.value >= rightSide.value;
         }
-        public override bool Equals(object obj)
-        {
-            return obj is BigInteger other && value == other.value;
-        }
-        public override int GetHashCode()
-        {
-            return value.GetHashCode();
-        }
         //End Boolean Operators
 
         //Arithmetic Operators
