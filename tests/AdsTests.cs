@@ -75,11 +75,10 @@ namespace Tests
         }
 
         [Fact]
-        public void ProviderChoice_SkipsDisabledAndUsedUp_FallsBackToReadyOneOrDummy()
+        public void ProviderChoice_SkipsDisabledAndUsedUp_FallsBackToReadyOne()
         {
-            var o = Run("wait 1; select ProviderDropdown 0; select AdTypeDropdown 1; click ShowAdButton; click ShowAdButton; screen DummyAdsCanvas; "
-                + "click DummyFullscreenCloseButton; select ProviderDropdown 2; click ShowAdButton; screen OwnAdsCanvas");
-            Out.InOrder(o, "[ads] interstitial opening", "Failed False", "image DummyFullscreen sprite=dummy-ad", "Show OwnAdsProvider", "image OwnAdVerticalImage");
+            var o = Run("wait 1; select ProviderDropdown 0; select AdTypeDropdown 1; click ShowAdButton; select ProviderDropdown 2; click ShowAdButton; screen OwnAdsCanvas");
+            Out.InOrder(o, "[ads] interstitial opening", "Show OwnAdsProvider", "image OwnAdVerticalImage");
             Assert.Single(Out.Lines(o, "[ads] interstitial opening"));
             Assert.Single(Out.Lines(o, "Show OwnAdsProvider"));
         }

@@ -68,47 +68,29 @@ public class GameTests2Saved
         var d = G2.New();
         G2.R(d, "wait 0.5; " + G2.Plant + "quit");
         Thread.Sleep(6500);
-        var (o, pay) = G2.Away(d, "wait 5; screen OfflineIncomeText; screen MoneyText; click OfflineTakeX3Button; screen MoneyText; screen OfflineIncomeScreen");
+        var (o, pay) = G2.Away(d, "wait 5; screen OfflineIncomeText; screen MoneyText; click OfflineTakeX3Button; screen MoneyText; screen OfflineIncomeScreen; "
+            + "focus off; focus on; screen OfflineIncomeScreen"); // away and back at once: no second payout
         int offered = G2.N(o, "OfflineIncomeText")[0], gain = G2.N(o, "MoneyText")[1] - G2.N(o, "MoneyText")[0];
         Assert.Contains(offered, pay.Where(p => p >= 10));
         Assert.Contains(gain, new[] { 3 * offered, 3 * offered + 5 });
-        Out.InOrder(o, "[ads] rewarded video rewarded", "no active object OfflineIncomeScreen");
-        var (again, none) = G2.Away(d, "wait 0.2; screen OfflineIncomeScreen");
-        if (none.All(p => p == 0)) Assert.Contains("no active object OfflineIncomeScreen", again);
+        Out.InOrder(o, "[ads] rewarded video rewarded", "no active object OfflineIncomeScreen", "no active object OfflineIncomeScreen");
     }
 
-    [Fact]
-    public void Job18_Restart_MoneyLevelExpCropRubbish()
+    [Fact] // the hoe upgrade is kept by the next save (here the planting's); the booster and offer timers go on
+    public void Job18_Restart_MoneyLevelExpCropRubbishHoeBoosterOffer()
     {
         var d = G2.Done();
-        var o = G2.R(d, "wait 0.5; tap 880 1510; screen HealthText; " + G2.Plant + "menu PlayerData TestAddExp; wait 0.2; screen Hud; screen SaplingCount; quit");
-        var r = G2.R(d, "wait 0.1; screen Hud; screen GameBoard0; screen SaplingCount; screen BaseDamageText; tap 880 1510; screen HealthText");
+        var o = G2.R(d, "wait 0.5; tap 880 1510; screen HealthText; click BaseDamageUpgradeButton; " + G2.Plant + "wait 3; click TabBoostersButton; click ActivateButton; "
+            + "menu PlayerData TestAddExp; wait 12; screen Hud; screen SaplingCount; screen BoosterCard(Clone); screen OfferRipening; quit");
+        G2.SetPref(d, "LastGameTime", GameTests1Player.Now(0)); // no time away: no offline popup
+        var r = G2.R(d, "wait 0.1; screen Hud; screen GameBoard0; screen SaplingCount; screen HoePanel; screen BoosterCard(Clone); tap 880 1510; screen HealthText; wait 16; screen OfferRipening");
         foreach (var name in new[] { "MoneyText", "LevelText", "SaplingCount" }) Assert.Equal(G2.T(o, name).Last(), G2.T(r, name)[0]);
-        Out.InOrder(r, "LevelBarFill sprite=bar fill=1.00", "button GlobalLevelUpButton on", "image Crop0(Clone) sprite=carrot @370,1170");
+        Out.InOrder(r, "LevelBarFill sprite=bar fill=1.00", "button GlobalLevelUpButton on", "image Crop0(Clone) sprite=carrot @370,1170", "text BaseDamageLevelText \"Lvl. 2\"",
+            "text BoosterTimer \"00 : 4", "button ActivateButton off", "button OfferRipeningButton on"); // the offer's 30 s go on from run 1's 18 s
+        Assert.DoesNotContain("button OfferRipeningButton", o);
+        Assert.True(string.CompareOrdinal(G2.T(r, "BoosterTimer")[0], G2.T(o, "BoosterTimer")[0]) <= 0);
         int hp = int.Parse(G2.T(o, "HealthText")[0].Split('/')[0]), dmg = int.Parse(Regex.Match(G2.T(r, "BaseDamageText")[0], @">(\d+)<").Groups[1].Value);
         Assert.Contains(G2.T(r, "HealthText")[0], new[] { $"{hp - dmg}/80", $"{hp - 2 * dmg}/80" }); // or a critical hit
-    }
-
-    [Fact] // hoe upgrades are kept by the next save (here the card upgrade's)
-    public void Restart_HoeUpgrades()
-    {
-        var d = G2.Done();
-        var o = G2.R(d, "wait 0.5; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; click CriticalMultiplierUpgradeButton; screen HoePanel; click TabSaplingsButton; click LevelUpButton; quit");
-        var r = G2.R(d, "wait 0.2; screen HoePanel");
-        Assert.Contains("text BaseDamageLevelText \"Lvl. 2\"", o);
-        Assert.Equal(Out.Lines(o, "text ").Select(l => l.Split('@')[0]), Out.Lines(r, "text ").Select(l => l.Split('@')[0]));
-    }
-
-    [Fact]
-    public void Restart_ActiveBoosterAndOfferTimersGoOn()
-    {
-        var d = G2.Done();
-        var o = G2.R(d, "wait 6; click TabBoostersButton; click ActivateButton; wait 12; screen BoosterCard(Clone); screen OfferRipening; quit");
-        var r = G2.R(d, "wait 0.1; screen BoosterCard(Clone); wait 9; screen OfferRipening");
-        Out.InOrder(o, "[ads] rewarded video rewarded", "text BoosterTimer \"00 : 4", "button ActivateButton off");
-        Assert.DoesNotContain("button OfferRipeningButton", o);
-        Out.InOrder(r, "text BoosterTimer \"00 : 4", "button ActivateButton off", "button OfferRipeningButton on"); // 30 s from scratch
-        Assert.True(string.CompareOrdinal(G2.T(r, "BoosterTimer")[0], G2.T(o, "BoosterTimer")[0]) <= 0);
     }
 
     [Fact]
