@@ -11,6 +11,8 @@
 //   (the engine would load duplicates that destroy themselves; this skips that step), and the kept
 //   ones are moved after the new scene's roots, as their canvases' sorting order would draw them.
 // - Built after the scene's own UI (scene 0 calls BuildAdsObjects after its build), for the same reason.
+// - The canvases are laid out at their scalers' reference resolution (1080x1920), as saved; the
+//   scalers size them to the screen and the anchors adapt the layout.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -33,7 +35,7 @@ namespace Player
                 kept.transform.root.SetAsLastSibling();
                 return false;
             }
-            float w = Screen.width, h = Screen.height;
+            float w = Reference.x, h = Reference.y;
 
             var root = new GameObject("AdsController");
             var controller = root.AddComponent<AdsController>();
@@ -73,32 +75,35 @@ namespace Player
 
             var adCanvas = Overlay("OwnAdsCanvas", root.transform, 200);
             adCanvas.gameObject.SetActive(false);
-            Ui.Image("OwnAdBackground", adCanvas.transform, 0, 0, w, h, Art.Sprite("ad-background"), true);
-            own.imgVertical = Ui.Image("OwnAdVerticalImage", adCanvas.transform, 0, 0, w, h);
-            own.imgHorizontal = Ui.Image("OwnAdHorizontalImage", adCanvas.transform, 0, 0, w, h);
+            Anchor(Ui.Image("OwnAdBackground", adCanvas.transform, 0, 0, w, h, Art.Sprite("ad-background"), true), 0, 0, 1, 1);
+            own.imgVertical = Anchor(Ui.Image("OwnAdVerticalImage", adCanvas.transform, 0, 0, w, h), 0, 0, 1, 1);
+            own.imgHorizontal = Anchor(Ui.Image("OwnAdHorizontalImage", adCanvas.transform, 0, 0, w, h), 0, 0, 1, 1);
             own.imgVertical.gameObject.SetActive(false);
             own.imgHorizontal.gameObject.SetActive(false);
             own.adCanvas = adCanvas;
-            Label(Ui.Button("OwnAdGoToUrlButton", adCanvas.transform, 0, -h / 2 + 200, 600, 160, own.GoToUrl), "Play now");
-            Label(Ui.Button("OwnAdCloseButton", adCanvas.transform, w / 2 - 90, h / 2 - 90, 120, 120, own.Close), "X");
+            Pin(Label(Ui.Button("OwnAdGoToUrlButton", adCanvas.transform, 0, -h / 2 + 200, 600, 160, own.GoToUrl), "Play now"), 0.5f, 0);
+            Pin(Label(Ui.Button("OwnAdCloseButton", adCanvas.transform, w / 2 - 90, h / 2 - 90, 120, 120, own.Close), "X"), 1, 1);
 
             controller.providers = new List<AdsProvider> { admob, own };
 
             // Dummy ad panels, shown when no provider can serve a request.
             var dummies = Overlay("DummyAdsCanvas", root.transform, 210);
             controller.dummyads = dummies.gameObject;
-            controller.banner = Dummy("DummyBanner", dummies.transform, 0, -h / 2 + 100, w, 200, controller);
-            controller.fullbanner = Dummy("DummyFullscreen", dummies.transform, 0, 0, w, h, controller);
+            controller.banner = Anchor(Dummy("DummyBanner", dummies.transform, 0, -h / 2 + 100, w, 200, controller), 0, 0, 1, 0);
+            controller.fullbanner = Anchor(Dummy("DummyFullscreen", dummies.transform, 0, 0, w, h, controller), 0, 0, 1, 1);
 
             new GameObject("AutoBanner").AddComponent<AutoBanner>();
             new GameObject("FBInitializer").AddComponent<FBInitializer>();
             return true;
         }
 
+        /// <summary>The canvas size the scenes' scalers refer to (their default), in which the ads canvases are laid out.</summary>
+        static readonly Vector2 Reference = new Vector2(1080, 1920);
+
         /// <summary>A screen-filling canvas under a plain (non-UI) parent at the origin, drawn above the scene's UI.</summary>
         static Canvas Overlay(string name, Transform parent, int sortingOrder)
         {
-            var go = Ui.Node(name, parent, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height);
+            var go = Ui.Node(name, parent, Reference.x / 2, Reference.y / 2, Reference.x, Reference.y);
             var canvas = go.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
             canvas.overrideSorting = true;
@@ -114,11 +119,11 @@ namespace Player
         {
             var panel = Ui.Image(name, parent, x, y, w, h, Art.Sprite("dummy-ad"), true);
             var ad = panel.gameObject.AddComponent<DummyAd>();
-            Ui.Text(name + "Label", panel.transform, -w / 4, 0, w / 2, 100, "Advertisement");
-            ad.lblTimer = Ui.Text(name + "Timer", panel.transform, w / 4 - 100, 0, 150, 100);
+            Anchor(Ui.Text(name + "Label", panel.transform, -w / 4, 0, w / 2, 100, "Advertisement"), 0, 0.5f, 0.5f, 0.5f);
+            ad.lblTimer = Pin(Ui.Text(name + "Timer", panel.transform, w / 4 - 100, 0, 150, 100), 0.75f, 0.5f);
             ad.lblTimer.gameObject.SetActive(false);
             float side = Mathf.Min(120, h - 20);
-            Label(Ui.Button(name + "CloseButton", panel.transform, w / 2 - side / 2 - 20, h / 2 - side / 2 - 10, side, side, ad.Close), "X");
+            Pin(Label(Ui.Button(name + "CloseButton", panel.transform, w / 2 - side / 2 - 20, h / 2 - side / 2 - 10, side, side, ad.Close), "X"), 1, 1);
             ad.onClose.AddListener(controller.DummyAdClosed);
             panel.gameObject.SetActive(false);
             return ad;
@@ -147,7 +152,7 @@ namespace Player
 
         static partial void BuildAdsTestScene()
         {
-            float w = Screen.width, h = Screen.height;
+            float w = Reference.x, h = Reference.y;
 
             var cam = new GameObject("AdsTestCamera").AddComponent<Camera>();
             cam.tag = "MainCamera";
@@ -160,21 +165,22 @@ namespace Player
             var c = canvasGo.transform;
 
             var control = new GameObject("AdsTestControl").AddComponent<ControlScript>();
-            Ui.Text("AdsTestTitle", c, 0, h / 2 - 100, w - 100, 100, "Ads test");
-            control.adsProvider = MakeDropdown("ProviderDropdown", c, 0, h / 2 - 250, control.AdsProviderSelected);
-            control.adType = MakeDropdown("AdTypeDropdown", c, 0, h / 2 - 400, control.AdTypeSelected);
-            control.lblReady = Ui.Text("ReadyLabel", c, 0, h / 2 - 530, 600, 100);
-            Label(Ui.Button("ShowAdButton", c, 0, h / 2 - 670, 600, 130, control.ShowAd), "Show ad");
-            Label(Ui.Button("LoadGameButton", c, -270, h / 2 - 830, 500, 130, () => control.LoadScene(0)), "Game");
-            Label(Ui.Button("LoadNumbersTestButton", c, 270, h / 2 - 830, 500, 130, () => control.LoadScene(2)), "Numbers test");
+            // The controls keep their distance to the top; the consoles fill the rest.
+            Anchor(Ui.Text("AdsTestTitle", c, 0, h / 2 - 100, w - 100, 100, "Ads test"), 0, 1, 1, 1);
+            control.adsProvider = Pin(MakeDropdown("ProviderDropdown", c, 0, h / 2 - 250, control.AdsProviderSelected), 0.5f, 1);
+            control.adType = Pin(MakeDropdown("AdTypeDropdown", c, 0, h / 2 - 400, control.AdTypeSelected), 0.5f, 1);
+            control.lblReady = Pin(Ui.Text("ReadyLabel", c, 0, h / 2 - 530, 600, 100), 0.5f, 1);
+            Pin(Label(Ui.Button("ShowAdButton", c, 0, h / 2 - 670, 600, 130, control.ShowAd), "Show ad"), 0.5f, 1);
+            Pin(Label(Ui.Button("LoadGameButton", c, -270, h / 2 - 830, 500, 130, () => control.LoadScene(0)), "Game"), 0.5f, 1);
+            Pin(Label(Ui.Button("LoadNumbersTestButton", c, 270, h / 2 - 830, 500, 130, () => control.LoadScene(2)), "Numbers test"), 0.5f, 1);
 
             // The two consoles: Logger finds its Text by the Console tag, GMALogger has its own.
             float consoleTop = h / 2 - 930, consoleH = h - 930 - 40;
-            var loggerConsole = Ui.Text("LoggerConsole", c, -w / 4, consoleTop - consoleH / 2, w / 2 - 40, consoleH);
+            var loggerConsole = Anchor(Ui.Text("LoggerConsole", c, -w / 4, consoleTop - consoleH / 2, w / 2 - 40, consoleH), 0, 0, 0.5f, 1);
             loggerConsole.fontSize = 22;
             loggerConsole.tag = "Console";
             new GameObject("Logger").AddComponent<Logger>().console = loggerConsole;
-            var gmaConsole = Ui.Text("GMALoggerConsole", c, w / 4, consoleTop - consoleH / 2, w / 2 - 40, consoleH);
+            var gmaConsole = Anchor(Ui.Text("GMALoggerConsole", c, w / 4, consoleTop - consoleH / 2, w / 2 - 40, consoleH), 0.5f, 0, 1, 1);
             gmaConsole.fontSize = 22;
             new GameObject("GMALogger").AddComponent<GMALogger>().console = gmaConsole;
 

@@ -16,8 +16,10 @@ namespace Player
     public static partial class Scenes
     {
         // Placement in canvas units from the canvas' bottom-left corner: the helpers of Ui place
-        // by the parent's centre, these by the point of the new object's centre. On the default
-        // 1080x1920 screen a canvas unit is a screen pixel (CanvasScaling).
+        // by the parent's centre, these by the point of the new object's centre. The scene is laid
+        // out on the canvas at its reference resolution (1080x1920, where a canvas unit is a screen
+        // pixel), as it was saved; the canvas scaler then sizes the canvas to the screen and the
+        // anchors (Pin, Anchor) adapt the layout to it.
         static RectTransform canvasRt;
         static float W, H;
 
@@ -27,15 +29,22 @@ namespace Player
             return new Vector2(sx - W / 2f - c.x, sy - H / 2f - c.y);
         }
 
-        /// <summary>Moves the anchors to a point of the parent (0..1), keeping the object where it is.</summary>
-        static T Pin<T>(T c, float ax, float ay) where T : Component
+        /// <summary>Moves the anchors to a part of the parent (x0,y0 to x1,y1, each 0..1), keeping the object's rect where it is.</summary>
+        static T Anchor<T>(T c, float x0, float y0, float x1, float y1) where T : Component
         {
             var rt = (RectTransform)c.transform;
+            var pr = ((RectTransform)rt.parent).rect;
             var p = rt.localPosition;
-            rt.anchorMin = rt.anchorMax = new Vector2(ax, ay);
+            var size = rt.rect.size;
+            rt.anchorMin = new Vector2(x0, y0);
+            rt.anchorMax = new Vector2(x1, y1);
+            rt.sizeDelta = size - new Vector2(pr.width * (x1 - x0), pr.height * (y1 - y0));
             rt.localPosition = p;
             return c;
         }
+
+        /// <summary>Moves the anchors to a point of the parent (0..1), keeping the object where it is.</summary>
+        static T Pin<T>(T c, float ax, float ay) where T : Component => Anchor(c, ax, ay, ax, ay);
 
         static GameObject NodeAt(string name, Transform parent, float sx, float sy, float w, float h)
         {
@@ -145,20 +154,15 @@ namespace Player
             scaler.matchWidthOrHeight = 1f;
             canvasGo.AddComponent<GraphicRaycaster>();
             canvasGo.AddComponent<CanvasScaleSetter>();
-            var scaling = canvasGo.AddComponent<CanvasScaling>();
-            scaling.Scaler = scaler;
-            // The layout is made for the canvas size the game will have once CanvasScaleSetter has
-            // run (it matches the width on screens taller than 1.86:1), as the scene's anchors
-            // would adapt it in the engine.
-            scaling.Apply((float)Screen.height / Screen.width > 1.86f ? 0f : scaler.matchWidthOrHeight);
+            canvasRt.sizeDelta = scaler.referenceResolution;
+            canvasRt.position = scaler.referenceResolution / 2f;
             var ct = canvasGo.transform;
             W = canvasRt.rect.width;
             H = canvasRt.rect.height;
 
-            // The field between the toolbar (bottom 680) and the HUD (top 280): 900 on the default
-            // screen, centred in the space a taller screen leaves.
-            float fs = Mathf.Max(300f, Mathf.Min(W - 180f, H - 1020f));
-            float fieldBottom = 720f + Mathf.Max(0f, (H - 1020f - fs) / 2f);
+            // The field, 900 square between the toolbar (bottom 680) and the HUD (top 280), pinned
+            // to the canvas centre: a taller canvas centres it in the space it leaves.
+            const float fs = 900f, fieldBottom = 720f;
             float fieldCenterY = fieldBottom + fs / 2f;
             float hudRow1 = H - 60f, hudRow2 = H - 180f;
 
@@ -228,19 +232,19 @@ namespace Player
             // ---------------------------------------------------------------- toolbar
             float tabY = 630f, panelCenterY = 290f, panelH = 580f;
             var toolbarGo = NodeAt("Toolbar", gameArea, W / 2f, 340f, W, 680f);
-            Pin(toolbarGo.transform, 0.5f, 0f);
+            Anchor(toolbarGo.transform, 0f, 0f, 1f, 0f);
             var toolbar = toolbarGo.AddComponent<Toolbar>();
             var tt = toolbarGo.transform;
             toolbar.TextColorActive = Color.white;
             toolbar.TextColorDisable = new Color(0.6f, 0.6f, 0.6f, 1f);
 
-            toolbar.SaplingsButton = ButtonAt("TabSaplingsButton", tt, W / 6f, tabY, W / 3f - 20f, 90f, null, "TabSaplings");
-            toolbar.HoeButton = ButtonAt("TabHoeButton", tt, W / 2f, tabY, W / 3f - 20f, 90f, null, "TabHoe");
-            toolbar.BoostersButton = ButtonAt("TabBoostersButton", tt, W * 5f / 6f, tabY, W / 3f - 20f, 90f, null, "TabBoosters");
+            toolbar.SaplingsButton = Anchor(ButtonAt("TabSaplingsButton", tt, W / 6f, tabY, W / 3f - 20f, 90f, null, "TabSaplings"), 0f, 0.5f, 1f / 3f, 0.5f);
+            toolbar.HoeButton = Anchor(ButtonAt("TabHoeButton", tt, W / 2f, tabY, W / 3f - 20f, 90f, null, "TabHoe"), 1f / 3f, 0.5f, 2f / 3f, 0.5f);
+            toolbar.BoostersButton = Anchor(ButtonAt("TabBoostersButton", tt, W * 5f / 6f, tabY, W / 3f - 20f, 90f, null, "TabBoosters"), 2f / 3f, 0.5f, 1f, 0.5f);
 
             // The three panels share one place; the chosen one is moved last, so it draws on top.
             // Hoe panel
-            var hoePanelImage = ImageAt("HoePanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true);
+            var hoePanelImage = Anchor(ImageAt("HoePanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
             var hoePanelGo = hoePanelImage.gameObject;
             var hoePanel = hoePanelGo.AddComponent<HoePanel>();
             toolbar.HoePanel = hoePanelGo;
@@ -252,9 +256,9 @@ namespace Player
             for (int i = 0; i < 3; i++)
             {
                 float y = 430f - i * 150f;
-                hoeValue[i] = TextAt(hoeRow[i] + "Text", hp, 330f, y + 25f, 600f, 60f);
-                hoeLevel[i] = TextAt(hoeRow[i] + "LevelText", hp, 330f, y - 35f, 600f, 50f, "", null, 32);
-                hoeButton[i] = ButtonAt(hoeRow[i] + "UpgradeButton", hp, W - 200f, y, 320f, 110f);
+                hoeValue[i] = Pin(TextAt(hoeRow[i] + "Text", hp, 330f, y + 25f, 600f, 60f), 0f, 0.5f);
+                hoeLevel[i] = Pin(TextAt(hoeRow[i] + "LevelText", hp, 330f, y - 35f, 600f, 50f, "", null, 32), 0f, 0.5f);
+                hoeButton[i] = Pin(ButtonAt(hoeRow[i] + "UpgradeButton", hp, W - 200f, y, 320f, 110f), 1f, 0.5f);
                 TextAt(hoeRow[i] + "UpgradeLabel", hoeButton[i].transform, W - 200f, y + 25f, 300f, 50f, "", "Upgrade", 32);
                 hoeCost[i] = TextAt(hoeRow[i] + "CostText", hoeButton[i].transform, W - 200f, y - 25f, 300f, 50f, "", null, 32);
             }
@@ -276,11 +280,11 @@ namespace Player
             Ui.Set(hoePanel, "chanceCriticalLocalization", "chanceCriticalText");
 
             // Boosters panel: the booster shelf, its cards in slots stacked by BoostersVerticalGroup.
-            var boostersPanelImage = ImageAt("BoostersPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true);
+            var boostersPanelImage = Anchor(ImageAt("BoostersPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
             var boostersPanelGo = boostersPanelImage.gameObject;
             boostersPanelGo.AddComponent<BoostersPanel>();
             toolbar.BoostersPanel = boostersPanelGo;
-            var boosterShelfImage = ImageAt("BoosterShelf", boostersPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true);
+            var boosterShelfImage = Anchor(ImageAt("BoosterShelf", boostersPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
             var boosterShelf = boosterShelfImage.gameObject.AddComponent<ScrollRect>();
             boosterShelf.horizontal = false;
             boosterShelf.vertical = true;
@@ -322,10 +326,10 @@ namespace Player
             Ui.Set(group, "speed", 2f);
 
             // Saplings panel (last, so it is on top at the start, as Toolbar's default state).
-            var saplingsPanelImage = ImageAt("SaplingsPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true);
+            var saplingsPanelImage = Anchor(ImageAt("SaplingsPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
             var saplingsPanelGo = saplingsPanelImage.gameObject;
             toolbar.SaplingsPanel = saplingsPanelGo;
-            var saplingShelfImage = ImageAt("SaplingShelf", saplingsPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true);
+            var saplingShelfImage = Anchor(ImageAt("SaplingShelf", saplingsPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
             var saplingShelf = saplingShelfImage.gameObject.AddComponent<ScrollRect>();
             // The cards are stacked from the top down (BlockShapeSpawner.ArrangeCards).
             saplingShelf.horizontal = false;
@@ -367,15 +371,16 @@ namespace Player
             gamePlay.BombSprite = Art.Sprite("bomb");
 
             // ---------------------------------------------------------------- HUD
-            var hudImage = Pin(ImageAt("Hud", ct, W / 2f, H - 140f, W, 280f, "hud"), 0.5f, 1f);
+            var hudImage = Anchor(ImageAt("Hud", ct, W / 2f, H - 140f, W, 280f, "hud"), 0f, 1f, 1f, 1f);
             var hud = hudImage.transform;
             var gamePlayUI = hudImage.gameObject.AddComponent<GamePlayUI>();
 
-            var settingsButton = ButtonAt("SettingsButton", hud, 70f, hudRow1, 100f, 100f, null, "SettingsTitle");
-            var pauseButton = ButtonAt("PauseButton", hud, 70f, hudRow2, 100f, 100f, null, "Pause");
+            // The HUD's items keep their distance to its left side, or to its right (Pin x 1).
+            var settingsButton = Pin(ButtonAt("SettingsButton", hud, 70f, hudRow1, 100f, 100f, null, "SettingsTitle"), 0f, 0.5f);
+            var pauseButton = Pin(ButtonAt("PauseButton", hud, 70f, hudRow2, 100f, 100f, null, "Pause"), 0f, 0.5f);
 
             // Money: icon and the short-form money label, sized to the space the icon leaves.
-            var moneyPanel = NodeAt("MoneyPanel", hud, 320f, hudRow1, 320f, 90f);
+            var moneyPanel = Pin(NodeAt("MoneyPanel", hud, 320f, hudRow1, 320f, 90f).transform, 0f, 0.5f).gameObject;
             ImageAt("MoneyIcon", moneyPanel.transform, 200f, hudRow1, 80f, 80f, "coin");
             var moneyText = TextAt("MoneyText", moneyPanel.transform, 360f, hudRow1, 240f, 80f, "0", null, 48);
             moneyText.gameObject.AddComponent<MoneyListener>().MoneyText = moneyText;
@@ -384,27 +389,27 @@ namespace Player
             freeSpace.textSize = 48;
 
             // Level: progress bar with "Level N" and the level-up button.
-            ImageAt("LevelBarBack", hud, 690f, hudRow1, 360f, 60f, "bar_back");
-            var levelBar = BarAt("LevelBarFill", hud, 690f, hudRow1, 360f, 60f);
-            var levelText = TextAt("LevelText", hud, 690f, hudRow1, 360f, 60f, "", null, 36);
+            Pin(ImageAt("LevelBarBack", hud, 690f, hudRow1, 360f, 60f, "bar_back"), 0f, 0.5f);
+            var levelBar = Pin(BarAt("LevelBarFill", hud, 690f, hudRow1, 360f, 60f), 0f, 0.5f);
+            var levelText = Pin(TextAt("LevelText", hud, 690f, hudRow1, 360f, 60f, "", null, 36), 0f, 0.5f);
             var progressLevel = hudImage.gameObject.AddComponent<ProgressLevel>();
             Ui.Set(progressLevel, "progressBar", levelBar);
             Ui.Set(progressLevel, "progressValueText", levelText);
             Ui.Set(progressLevel, "keyLevelLocalize", "Level");
 
-            var levelUpButton = ButtonAt("GlobalLevelUpButton", hud, W - 110f, hudRow1, 180f, 100f, null, "LevelUp");
+            var levelUpButton = Pin(ButtonAt("GlobalLevelUpButton", hud, W - 110f, hudRow1, 180f, 100f, null, "LevelUp"), 1f, 0.5f);
             var levelUpPulsar = levelUpButton.gameObject.AddComponent<Animator>();
             var levelUpBlik = ImageAt("GlobalLevelUpBlik", levelUpButton.transform, W - 110f, hudRow1, 180f, 100f, "blik");
             levelUpBlik.gameObject.SetActive(false);
 
-            var fpsText = TextAt("FpsText", hud, 190f, hudRow2, 120f, 50f, "", null, 26);
+            var fpsText = Pin(TextAt("FpsText", hud, 190f, hudRow2, 120f, 50f, "", null, 26), 0f, 0.5f);
             hudImage.gameObject.AddComponent<FPS>().fpsText = fpsText;
 
             // Timed offers: each offer button appears after its wait and is hidden by its clip;
             // each timer panel shows while its boost runs.
             Button OfferButton(string name, float x, string term, out Animator holderAnimator, out Animator iconAnimator, out Image bar)
             {
-                var holder = NodeAt(name, hud, x, hudRow2, 130f, 120f);
+                var holder = Pin(NodeAt(name, hud, x, hudRow2, 130f, 120f).transform, 0f, 0.5f).gameObject;
                 var button = ButtonAt(name + "Button", holder.transform, x, hudRow2, 130f, 120f);
                 var icon = ImageAt(name + "Icon", button.transform, x, hudRow2 + 15f, 70f, 70f, name.ToLowerInvariant());
                 iconAnimator = icon.gameObject.AddComponent<Animator>();
@@ -416,7 +421,7 @@ namespace Player
             }
             GameObject TimerPanel(string name, float x, out Animator holderAnimator, out Text timerText)
             {
-                var holder = NodeAt(name, hud, x, hudRow2 - 90f, 130f, 50f);
+                var holder = Pin(NodeAt(name, hud, x, hudRow2 - 90f, 130f, 50f).transform, 0f, 0.5f).gameObject;
                 var panel = ImageAt(name + "Panel", holder.transform, x, hudRow2 - 90f, 130f, 50f, "timer");
                 timerText = TextAt(name + "Text", panel.transform, x, hudRow2 - 90f, 130f, 50f, "", null, 30);
                 panel.gameObject.SetActive(false);
@@ -433,18 +438,18 @@ namespace Player
 
             // Double income: the x2 button, then its timer, with "add minutes" offered later.
             float x2X = W - 110f;
-            var moneyX2Holder = NodeAt("MoneyX2", hud, x2X, hudRow2, 180f, 100f);
+            var moneyX2Holder = Pin(NodeAt("MoneyX2", hud, x2X, hudRow2, 180f, 100f).transform, 1f, 0.5f).gameObject;
             var moneyX2Panel = NodeAt("MoneyX2Panel", moneyX2Holder.transform, x2X, hudRow2, 180f, 100f);
             var moneyX2Button = ButtonAt("MoneyX2Button", moneyX2Panel.transform, x2X, hudRow2, 180f, 100f, null, "OfferIncomeX2");
             var moneyX2Animator = Clip(moneyX2Holder, moneyX2Panel);
 
-            var moneyX2TimerHolder = NodeAt("MoneyX2Timer", hud, x2X, hudRow2, 180f, 100f);
+            var moneyX2TimerHolder = Pin(NodeAt("MoneyX2Timer", hud, x2X, hudRow2, 180f, 100f).transform, 1f, 0.5f).gameObject;
             var moneyX2TimerPanel = ImageAt("MoneyX2TimerPanel", moneyX2TimerHolder.transform, x2X, hudRow2, 180f, 100f, "timer");
             var moneyX2TimerText = TextAt("MoneyX2TimerText", moneyX2TimerPanel.transform, x2X, hudRow2, 180f, 100f, "", null, 34);
             moneyX2TimerPanel.gameObject.SetActive(false);
             var moneyX2TimerAnimator = Clip(moneyX2TimerHolder, moneyX2TimerPanel.gameObject);
 
-            var addMinutesHolder = NodeAt("AddMinutes", hud, x2X - 190f, hudRow2, 180f, 100f);
+            var addMinutesHolder = Pin(NodeAt("AddMinutes", hud, x2X - 190f, hudRow2, 180f, 100f).transform, 1f, 0.5f).gameObject;
             var addMinutesPanel = NodeAt("AddMinutesPanel", addMinutesHolder.transform, x2X - 190f, hudRow2, 180f, 100f);
             var addMinutesButton = ButtonAt("AddMinutesButton", addMinutesPanel.transform, x2X - 190f, hudRow2, 180f, 100f, null, "OfferAddMinutes");
             addMinutesPanel.SetActive(false);
@@ -540,7 +545,7 @@ namespace Player
             // The creature comes before its manager, so its Start (which measures the view) runs first.
             var roachLayer = Layer("CockroachLayer", ct);
             // Its first walk goes from where it is parked (left of the view) to this point.
-            var roachButton = ButtonAt("Cockroach", roachLayer, 100f, 300f, 120f, 120f);
+            var roachButton = Pin(ButtonAt("Cockroach", roachLayer, 100f, 300f, 120f, 120f), 0f, 0f);
             roachButton.image.sprite = Art.Sprite("cockroach");
             var roach = roachButton.gameObject.AddComponent<CockroachScript>();
             roachButton.onClick.AddListener(roach.Kill);
@@ -564,7 +569,7 @@ namespace Player
             Transform ScreenBase(string name, string titleTerm, out GameObject go)
             {
                 go = Ui.Fill(name, screensLayer);
-                var dim = ImageAt(name + "Dim", go.transform, W / 2f, H / 2f, W, H, "dim", true);
+                var dim = Anchor(ImageAt(name + "Dim", go.transform, W / 2f, H / 2f, W, H, "dim", true), 0f, 0f, 1f, 1f);
                 dim.color = new Color(0f, 0f, 0f, 0.6f);
                 var panel = ImageAt(name + "Panel", go.transform, W / 2f, H / 2f, 900f, 900f, "popup", true);
                 TextAt(name + "Title", panel.transform, W / 2f, H / 2f + 360f, 800f, 90f, "", titleTerm, 56);
@@ -623,7 +628,7 @@ namespace Player
             Transform Popup(string name, string titleTerm, out GameObject go, string titleText = "")
             {
                 go = Ui.Fill(name, menusLayer);
-                var dim = ImageAt(name + "Dim", go.transform, W / 2f, H / 2f, W, H, "dim", true);
+                var dim = Anchor(ImageAt(name + "Dim", go.transform, W / 2f, H / 2f, W, H, "dim", true), 0f, 0f, 1f, 1f);
                 dim.color = new Color(0f, 0f, 0f, 0.6f);
                 var panel = ImageAt(name + "Panel", go.transform, W / 2f, H / 2f, 800f, 800f, "popup", true);
                 TextAt(name + "Title", panel.transform, W / 2f, H / 2f + 320f, 700f, 90f, titleText, titleTerm, 56);
@@ -691,38 +696,6 @@ namespace Player
         void Start() => Arrange((RectTransform)transform, FieldHeight);
         void Update() => Arrange((RectTransform)transform, FieldHeight);
         void LateUpdate() => Arrange((RectTransform)transform, FieldHeight);
-    }
-
-    /// <summary>
-    /// What the engine's canvas scaler does to the screen-space canvas: scales it so that the
-    /// reference resolution, matched by width or height (matchWidthOrHeight 0..1), fills the
-    /// screen, and sizes it to the screen in canvas units. One canvas unit is one pixel on a
-    /// 1080x1920 screen. Applied again each frame, after CanvasScaleSetter's Start.
-    /// </summary>
-    public class CanvasScaling : MonoBehaviour
-    {
-        public CanvasScaler Scaler;
-
-        public void Apply() => Apply(Scaler != null ? Scaler.matchWidthOrHeight : 0f);
-
-        public void Apply(float match)
-        {
-            float w = Screen.width, h = Screen.height;
-            float scale = 1f;
-            if (Scaler != null && Scaler.uiScaleMode == CanvasScaler.ScaleMode.ScaleWithScreenSize)
-            {
-                float lw = (float)System.Math.Log(w / Scaler.referenceResolution.x, 2.0);
-                float lh = (float)System.Math.Log(h / Scaler.referenceResolution.y, 2.0);
-                scale = (float)System.Math.Pow(2.0, Mathf.Lerp(lw, lh, match));
-            }
-            var rt = (RectTransform)transform;
-            rt.localScale = new Vector3(scale, scale, 1f);
-            rt.sizeDelta = new Vector2(w / scale, h / scale);
-            rt.position = new Vector3(w / 2f, h / 2f, 0f);
-        }
-
-        void Start() => Apply();
-        void LateUpdate() => Apply();
     }
 
     /// <summary>

@@ -220,12 +220,29 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>
+    /// Sizes its screen-space canvas to the screen when enabled and each frame. ScaleWithScreenSize
+    /// scales the canvas so that the reference resolution, matched by width (0), height (1) or in
+    /// between (in log scale), fills the screen; the canvas is then the screen in canvas units.
+    /// </summary>
     public class CanvasScaler : MonoBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(1080, 1920);
         public float matchWidthOrHeight;
+
+        void OnEnable() => Update();
+        void Update()
+        {
+            float w = Screen.width, h = Screen.height, scale = 1f;
+            if (uiScaleMode == ScaleMode.ScaleWithScreenSize)
+                scale = (float)Math.Pow(2, Mathf.Lerp((float)Math.Log(w / referenceResolution.x, 2), (float)Math.Log(h / referenceResolution.y, 2), matchWidthOrHeight));
+            var rt = (RectTransform)transform;
+            rt.localScale = new Vector3(scale, scale, 1f);
+            rt.sizeDelta = new Vector2(w / scale, h / scale);
+            rt.position = new Vector3(w / 2f, h / 2f, 0f);
+        }
     }
 
     public class GraphicRaycaster : MonoBehaviour { }
