@@ -195,9 +195,11 @@ namespace Player
             fieldContent.anchorMin = fieldContent.anchorMax = new Vector2(0.5f, 0f);
             fieldContent.pivot = new Vector2(0.5f, 0f);
             fieldContent.anchoredPosition = Vector2.zero;
-            var fieldStack = fieldContentGo.AddComponent<FieldStack>();
+            // The fields stacked one page each, the last sibling (field 0) at the bottom; the
+            // content fits them, growing upward from the bottom of the view.
+            fieldContentGo.AddComponent<VerticalLayoutGroup>().childAlignment = TextAnchor.UpperCenter;
+            fieldContentGo.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
             fieldView.AddComponent<RectMask2D>();
-            fieldStack.FieldHeight = fs;
             fieldScroll.content = fieldContent;
             fieldScroll.viewport = (RectTransform)fieldView.transform;
 
@@ -221,7 +223,6 @@ namespace Player
             GameBoard board0 = Object.Instantiate(GameAssets.BoardPrefab, fieldContent);
             board0.name = "GameBoard0";
             ((RectTransform)board0.transform).sizeDelta = new Vector2(fs, fs);
-            FieldStack.Arrange(fieldContent, fs);
             Ui.Set(generator, "gameBoardPrefab", GameAssets.BoardPrefab);
             Ui.Set(generator, "gameBoardParent", fieldContent);
             Ui.Set(generator, "gameBoardList", new List<GameBoard> { board0 });
@@ -331,7 +332,7 @@ namespace Player
             toolbar.SaplingsPanel = saplingsPanelGo;
             var saplingShelfImage = Anchor(ImageAt("SaplingShelf", saplingsPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
             var saplingShelf = saplingShelfImage.gameObject.AddComponent<ScrollRect>();
-            // The cards are stacked from the top down (BlockShapeSpawner.ArrangeCards).
+            // The cards are stacked from the top down by the content's layout group.
             saplingShelf.horizontal = false;
             saplingShelf.vertical = true;
             saplingShelf.viewport = (RectTransform)saplingShelfImage.transform;
@@ -343,6 +344,11 @@ namespace Player
             saplingContent.pivot = new Vector2(0.5f, 1f);
             saplingContent.anchoredPosition = Vector2.zero;
             saplingShelf.content = saplingContent;
+            var cardStack = saplingContentGo.AddComponent<VerticalLayoutGroup>();
+            cardStack.padding = new RectOffset(10, 10, 10, 10);
+            cardStack.spacing = 10f;
+            cardStack.childAlignment = TextAnchor.UpperCenter;
+            saplingContentGo.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 
             var spawnerGo = new GameObject("BlockShapeSpawner");
             spawnerGo.transform.SetParent(gameArea, false);
@@ -352,10 +358,7 @@ namespace Player
             spawner.Scroll = saplingShelf;
             Ui.Set(spawner, "boosterScrollRect", boosterShelf);
             Ui.Set(spawner, "saplingCardContainer", saplingContent);
-            Ui.Set(spawner, "boosterCardContainer", boosterContent);
             Ui.Set(spawner, "boosterCardSlots", slots.ToList());
-            Ui.Set(spawner, "cardPadding", 10f);
-            Ui.Set(spawner, "cardSpacing", 10f);
 
             // Tap effect on crops.
             var tapEffectGo = new GameObject("TapEffect");
@@ -670,35 +673,6 @@ namespace Player
     }
 
     /// <summary>
-    /// What the fields' scroll content's layout does in the scene: the fields stacked one page
-    /// each, the last sibling (field 0) at the bottom, and the content as tall as all of them,
-    /// growing upward from the bottom of the view.
-    /// </summary>
-    public class FieldStack : MonoBehaviour
-    {
-        public float FieldHeight = 900f;
-
-        public static void Arrange(RectTransform content, float fieldHeight)
-        {
-            var boards = content.children0().Where(t => t.gameObject.activeSelf && t.GetComponent<GameBoard>() != null).ToList();
-            int n = boards.Count;
-            for (int k = 0; k < n; k++)
-            {
-                var rt = (RectTransform)boards[n - 1 - k];
-                rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 0f);
-                rt.pivot = new Vector2(0.5f, 0.5f);
-                rt.anchoredPosition = new Vector2(0f, fieldHeight * (k + 0.5f));
-            }
-            float h = fieldHeight * Mathf.Max(1, n);
-            if (content.sizeDelta.y != h) content.sizeDelta = new Vector2(content.sizeDelta.x, h);
-        }
-
-        void Start() => Arrange((RectTransform)transform, FieldHeight);
-        void Update() => Arrange((RectTransform)transform, FieldHeight);
-        void LateUpdate() => Arrange((RectTransform)transform, FieldHeight);
-    }
-
-    /// <summary>
     /// The animation clips of a show/hide animator: "Show" and "Appear" show the target,
     /// "Hide" hides it, as the clips' last frames do in the scene.
     /// </summary>
@@ -719,14 +693,6 @@ namespace Player
                 if (t == "Hide") Target.SetActive(false);
                 else if (t == "Show" || t == "Appear") Target.SetActive(true);
             }
-        }
-    }
-
-    static class TransformChildren
-    {
-        public static IEnumerable<Transform> children0(this Transform t)
-        {
-            for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
         }
     }
 }

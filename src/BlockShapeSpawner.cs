@@ -28,31 +28,18 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
     private ScrollRect boosterScrollRect;
 
     /// <summary>
-    /// Parents of the cards. When left empty, the content of the matching scroll view is used.
+    /// Parent of the sapling cards (the shelf's layout group stacks them).
     /// </summary>
     [Header("Контейнеры карточек")]
     [SerializeField]
     private Transform saplingCardContainer;
-    [SerializeField]
-    private Transform boosterCardContainer;
 
     /// <summary>
-    /// Optional places for the booster cards, one per booster in order, for example the entries
-    /// a BoostersVerticalGroup stacks. Boosters without a slot go into the booster container.
+    /// Places for the booster cards, one per booster in order: the entries a
+    /// BoostersVerticalGroup stacks.
     /// </summary>
     [SerializeField]
     private List<Transform> boosterCardSlots = new List<Transform>();
-
-    /// <summary>
-    /// Cards put straight into a container are stacked from its top edge downward with this
-    /// padding and gap, and the container's height is set to fit them, so its scroll view can
-    /// scroll through all of them.
-    /// </summary>
-    [Header("Раскладка карточек")]
-    [SerializeField]
-    private float cardPadding = 10f;
-    [SerializeField]
-    private float cardSpacing = 10f;
 
     /// <summary>
     /// Shelf shapes, saplings in PlayerData.ShapeBlocks order, then boosters in
@@ -85,83 +72,39 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
         }
     }
 
-    private Transform SaplingContainer
-    {
-        get
-        {
-            if (saplingCardContainer != null)
-            {
-                return saplingCardContainer;
-            }
-
-            return Scroll != null ? Scroll.content : transform;
-        }
-    }
-
-    private Transform BoosterContainer
-    {
-        get
-        {
-            if (boosterCardContainer != null)
-            {
-                return boosterCardContainer;
-            }
-
-            return boosterScrollRect != null ? boosterScrollRect.content : transform;
-        }
-    }
-
     //заполняем полки карточками саженцев и бустеров
     public void FillShapeContainer()
     {
-        List<RectTransform> saplingCards = new List<RectTransform>();
-        List<RectTransform> boosterCards = new List<RectTransform>();
-
         foreach (ShapeBlockSpawn shapeBlockInfo in PlayerData.Instance.ShapeBlocks)
         {
-            ShapeInfoPrefab card = Instantiate(saplingCardPrefab, SaplingContainer);
-            card.gameObject.SetActive(true);
-
-            ShapeInfo shapeInfo = Spawn(shapeBlockInfo.shapeBlock, card.ShapeSpawn, card.ShapeSpawn.position);
-            SetSaplingSettings(shapeInfo, shapeBlockInfo);
-            ShapeInfoList.Add(shapeInfo);
+            ShapeInfoPrefab card = Instantiate(saplingCardPrefab, saplingCardContainer);
             ShapeInfoPrefabList.Add(card);
-
-            // The shelf shape shows its first form without the planting animations; the card
-            // then reads the sapling data through it.
-            shapeInfo.Init(false, 0);
-            card.CreateShape(shapeInfo);
-
-            saplingCards.Add(card.transform as RectTransform);
+            // The card reads the sapling data through its shelf shape.
+            card.CreateShape(ShelfShape(card.gameObject, card.ShapeSpawn, shapeBlockInfo.shapeBlock, shapeInfo => SetSaplingSettings(shapeInfo, shapeBlockInfo)));
         }
 
         for (int i = 0; i < PlayerData.Instance.BoosterInfoList.Count; i++)
         {
             BoosterInfo boosterInfo = PlayerData.Instance.BoosterInfoList[i];
-            bool hasSlot = i < boosterCardSlots.Count;
-            BoosterInformation card = Instantiate(boosterCardPrefab, hasSlot ? boosterCardSlots[i] : BoosterContainer);
-            card.gameObject.SetActive(true);
-
-            ShapeInfo shapeInfo = Spawn(boosterInfo.BoosterBlock, card.SpawnBooster, card.SpawnBooster.position);
-            SetBoosterSettings(shapeInfo, boosterInfo);
-            ShapeInfoList.Add(shapeInfo);
+            BoosterInformation card = Instantiate(boosterCardPrefab, boosterCardSlots[i]);
             BoosterInfoList.Add(boosterInfo);
-
-            shapeInfo.Init(false, 0);
-            card.Init(shapeInfo);
-
-            if (hasSlot)
-            {
-                card.transform.localPosition = Vector3.zero;
-            }
-            else
-            {
-                boosterCards.Add(card.transform as RectTransform);
-            }
+            card.Init(ShelfShape(card.gameObject, card.SpawnBooster, boosterInfo.BoosterBlock, shapeInfo => SetBoosterSettings(shapeInfo, boosterInfo)));
+            card.transform.localPosition = Vector3.zero;
         }
+    }
 
-        ArrangeCards(SaplingContainer, saplingCards);
-        ArrangeCards(BoosterContainer, boosterCards);
+    /// <summary>
+    /// Shows a new card and makes its shelf shape at the card's spawn point, set up by settings,
+    /// kept in ShapeInfoList and showing its first form without the planting animations.
+    /// </summary>
+    private ShapeInfo ShelfShape(GameObject card, Transform spawnPoint, GameObject shapePrefab, System.Action<ShapeInfo> settings)
+    {
+        card.SetActive(true);
+        ShapeInfo shapeInfo = Spawn(shapePrefab, spawnPoint, spawnPoint.position);
+        settings(shapeInfo);
+        ShapeInfoList.Add(shapeInfo);
+        shapeInfo.Init(false, 0);
+        return shapeInfo;
     }
 
     /// <summary>
@@ -252,46 +195,5 @@ public class BlockShapeSpawner : Singleton<BlockShapeSpawner>
         shapeInfo.isBooster = true;
         shapeInfo.BoosterType = boosterInfo.BoosterType;
         shapeInfo.BoosterSprite = boosterInfo.BoosterSprite;
-    }
-
-    /// <summary>
-    /// Pins each card to the container's top edge, one under the other, then sets the container
-    /// height to padding + cards + gaps + padding.
-    /// </summary>
-    private void ArrangeCards(Transform container, List<RectTransform> cards)
-    {
-        if (cards.Count == 0)
-        {
-            return;
-        }
-
-        float offset = cardPadding;
-        for (int i = 0; i < cards.Count; i++)
-        {
-            RectTransform card = cards[i];
-            if (card == null)
-            {
-                continue;
-            }
-
-            float height = card.rect.height;
-            card.anchorMin = new Vector2(card.anchorMin.x, 1f);
-            card.anchorMax = new Vector2(card.anchorMax.x, 1f);
-            card.pivot = new Vector2(card.pivot.x, 1f);
-            card.sizeDelta = new Vector2(card.sizeDelta.x, height);
-            card.anchoredPosition = new Vector2(card.anchoredPosition.x, -offset);
-
-            offset += height;
-            if (i < cards.Count - 1)
-            {
-                offset += cardSpacing;
-            }
-        }
-
-        RectTransform content = container as RectTransform;
-        if (content != null)
-        {
-            content.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, offset + cardPadding);
-        }
     }
 }

@@ -146,6 +146,7 @@ namespace UnityEngine
             Guard(() => AfterUpdate?.Invoke(Time.deltaTime, Time.unscaledDeltaTime));
             foreach (var mb in ActiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate");
+            Guard(Canvas.ForceUpdateCanvases);
             foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToList())
             {
                 destroyQueue.Remove(d);

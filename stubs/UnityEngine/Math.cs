@@ -177,6 +177,13 @@ namespace UnityEngine
         public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
     }
 
+    /// <summary>Padding of a layout group, in canvas units.</summary>
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+    }
+
     public static class Mathf
     {
         public const float Rad2Deg = (float)(180 / Math.PI);

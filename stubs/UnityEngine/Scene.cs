@@ -56,13 +56,14 @@ namespace UnityEngine
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-    /// <summary>A UI root; its RectTransform holds the screen in screen pixels.</summary>
+    /// <summary>A UI root; its RectTransform holds the screen (sized by its CanvasScaler, if any).</summary>
     public class Canvas : Behaviour
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
         public bool overrideSorting;
-        public static void ForceUpdateCanvases() { }
+        /// <summary>The canvases' update: the layout groups lay out (the engine also runs it before each frame is drawn).</summary>
+        public static void ForceUpdateCanvases() => UI.VerticalLayoutGroup.LayOutAll();
     }
 
     public class Collider2D : Behaviour

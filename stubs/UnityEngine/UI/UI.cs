@@ -1,7 +1,7 @@
 // Stand-in for the game engine's UI package (UnityEngine.UI): Graphic, Image, Text, Button,
-// Dropdown, ScrollRect with Scrollbars, CanvasScaler and LayoutUtility, and the event system core
-// that sends a press to the topmost raycast target under the pointer, clicks buttons and drags
-// scroll views.
+// Dropdown, ScrollRect with Scrollbars, CanvasScaler, VerticalLayoutGroup with ContentSizeFitter
+// and LayoutUtility, and the event system core that sends a press to the topmost raycast target
+// under the pointer, clicks buttons and drags scroll views.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -243,6 +243,46 @@ namespace UnityEngine.UI
             rt.sizeDelta = new Vector2(w / scale, h / scale);
             rt.position = new Vector3(w / 2f, h / 2f, 0f);
         }
+    }
+
+    /// <summary>
+    /// Stacks its active children from the top down with padding around them and spacing between,
+    /// across as childAlignment puts them (left, centre or right), at each canvas update; with a
+    /// ContentSizeFitter fitting the vertical preferred size, it also sets its own height to fit.
+    /// The children keep their own sizes.
+    /// </summary>
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        public RectOffset padding = new RectOffset(0, 0, 0, 0);
+        public float spacing;
+        public TextAnchor childAlignment;
+
+        internal static void LayOutAll() { foreach (var g in FindObjectsOfType<VerticalLayoutGroup>()) if (g.enabled) g.LayOut(); }
+
+        void LayOut()
+        {
+            var rt = (RectTransform)transform;
+            var items = new List<RectTransform>();
+            foreach (Transform t in rt) if (t.gameObject.activeSelf && t is RectTransform c) items.Add(c);
+            var fitter = GetComponent<ContentSizeFitter>();
+            if (fitter != null && fitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
+                rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, padding.top + padding.bottom + items.Sum(c => c.rect.height) + spacing * Math.Max(0, items.Count - 1));
+            float width = rt.rect.width - padding.left - padding.right, across = (int)childAlignment % 3 / 2f, y = padding.top;
+            foreach (var c in items)
+            {
+                var size = c.rect.size;
+                c.anchorMin = c.anchorMax = new Vector2(0f, 1f);
+                c.sizeDelta = size;
+                c.anchoredPosition = new Vector2(padding.left + (width - size.x) * across + size.x * c.pivot.x, -y - size.y * (1f - c.pivot.y));
+                y += size.y + spacing;
+            }
+        }
+    }
+
+    public class ContentSizeFitter : MonoBehaviour
+    {
+        public enum FitMode { Unconstrained, PreferredSize }
+        public FitMode verticalFit;
     }
 
     public class GraphicRaycaster : MonoBehaviour { }
