@@ -291,10 +291,8 @@ namespace Player
             boosterShelf.vertical = true;
             boosterShelf.viewport = (RectTransform)boosterShelfImage.transform;
             boosterShelfImage.gameObject.AddComponent<RectMask2D>();
-            int boosterCount = GameAssets.ShapeBlockList != null && GameAssets.ShapeBlockList.BoosterBlocks != null && GameAssets.ShapeBlockList.BoosterBlocks.Count > 0
-                ? GameAssets.ShapeBlockList.BoosterBlocks.Count : 5;
-            Vector2 boosterCardSize = GameAssets.BoosterCardPrefab != null ? ((RectTransform)GameAssets.BoosterCardPrefab.transform).rect.size : new Vector2(1000f, 220f);
-            if (boosterCardSize.y <= 0) boosterCardSize = new Vector2(1000f, 220f);
+            int boosterCount = GameAssets.ShapeBlockList.BoosterBlocks.Count;
+            Vector2 boosterCardSize = ((RectTransform)GameAssets.BoosterCardPrefab.transform).rect.size;
             const float boosterSpace = 15f;
             float groupH = boosterCount * (boosterCardSize.y + boosterSpace) + boosterSpace;
             var boosterContentGo = Ui.Node("BoosterShelfContent", boosterShelfImage.transform, 0, 0, 0, groupH);
