@@ -1,5 +1,5 @@
 // Stand-in for the game engine's (UnityEngine) value types: vectors, quaternions, colours, rects,
-// bounds, Mathf and Random. Plain float maths, only the members the game's scripts call.
+// bounds, rect offsets, Mathf and Random. Plain float maths, only the members the game's scripts call.
 using System;
 
 namespace UnityEngine
