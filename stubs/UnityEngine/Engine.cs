@@ -146,6 +146,7 @@ namespace UnityEngine
             Guard(() => AfterUpdate?.Invoke(Time.deltaTime, Time.unscaledDeltaTime));
             foreach (var mb in ActiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate");
+            Guard(Canvas.ForceUpdateCanvases);
             foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToList())
             {
                 destroyQueue.Remove(d);
@@ -168,8 +169,7 @@ namespace UnityEngine
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
-        internal static void CancelInvokes(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == (object)mb && i.method == method);
+        internal static void CancelInvokes(MonoBehaviour mb) => invokes.RemoveAll(i => i.mb == (object)mb);
 
         internal static void QueueDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.time + t));
 
@@ -189,7 +189,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     mb.StopAllCoroutines();
-                    CancelInvokes(mb, null);
+                    CancelInvokes(mb);
                     if (mb.awoken && mb.enabledFlag && mb.go.activeInHierarchy) CallMessage(mb, "OnDisable");
                     if (mb.awoken) CallMessage(mb, "OnDestroy");
                 }
@@ -207,7 +207,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     mb.StopAllCoroutines();
-                    CancelInvokes(mb, null);
+                    CancelInvokes(mb);
                     if (mb.awoken) CallMessage(mb, "OnDestroy");
                 }
                 c.destroyed = true;
