@@ -407,35 +407,29 @@ namespace Player
             hudImage.gameObject.AddComponent<FPS>().fpsText = fpsText;
 
             // Timed offers: each offer button appears after its wait and is hidden by its clip;
-            // each timer panel shows while its boost runs.
-            Button OfferButton(string name, float x, string term, out Animator holderAnimator, out Animator iconAnimator, out Image bar)
+            // each timer panel shows while its boost runs. field names the offer in GamePlayUI's fields.
+            void Offer(string name, string timerName, float x, string field)
             {
                 var holder = Pin(NodeAt(name, hud, x, hudRow2, 130f, 120f).transform, 0f, 0.5f).gameObject;
                 var button = ButtonAt(name + "Button", holder.transform, x, hudRow2, 130f, 120f);
                 var icon = ImageAt(name + "Icon", button.transform, x, hudRow2 + 15f, 70f, 70f, name.ToLowerInvariant());
-                iconAnimator = icon.gameObject.AddComponent<Animator>();
-                TextAt(name + "Label", button.transform, x, hudRow2 - 40f, 130f, 36f, "", term, 22);
-                bar = BarAt(name + "Bar", button.transform, x, hudRow2 - 62f, 130f, 12f);
+                TextAt(name + "Label", button.transform, x, hudRow2 - 40f, 130f, 36f, "", name, 22);
+                Ui.Set(gamePlayUI, "booster" + field + "ProgressBar", BarAt(name + "Bar", button.transform, x, hudRow2 - 62f, 130f, 12f));
                 button.gameObject.SetActive(false);
-                holderAnimator = Clip(holder, button.gameObject);
-                return button;
-            }
-            GameObject TimerPanel(string name, float x, out Animator holderAnimator, out Text timerText)
-            {
-                var holder = Pin(NodeAt(name, hud, x, hudRow2 - 90f, 130f, 50f).transform, 0f, 0.5f).gameObject;
-                var panel = ImageAt(name + "Panel", holder.transform, x, hudRow2 - 90f, 130f, 50f, "timer");
-                timerText = TextAt(name + "Text", panel.transform, x, hudRow2 - 90f, 130f, 50f, "", null, 30);
-                panel.gameObject.SetActive(false);
-                holderAnimator = Clip(holder, panel.gameObject);
-                return panel.gameObject;
-            }
+                Ui.Set(gamePlayUI, "animatorBooster" + field, Clip(holder, button.gameObject));
+                Ui.Set(gamePlayUI, "animatorBoosterIcon" + field, icon.gameObject.AddComponent<Animator>());
+                Ui.Set(gamePlayUI, "booster" + field + "Button", button);
 
-            var ripeningButton = OfferButton("OfferRipening", 330f, "OfferRipening", out var ripeningAnimator, out var ripeningIconAnimator, out var ripeningBar);
-            var ripeningTimer = TimerPanel("RipeningTimer", 330f, out var ripeningTimerAnimator, out var ripeningTimerText);
-            var wateringButton = OfferButton("OfferWatering", 470f, "OfferWatering", out var wateringAnimator, out var wateringIconAnimator, out var wateringBar);
-            var wateringTimer = TimerPanel("WateringTimer", 470f, out var wateringTimerAnimator, out var wateringTimerText);
-            var hoeOfferButton = OfferButton("OfferHoe", 610f, "OfferHoe", out var hoeOfferAnimator, out var hoeOfferIconAnimator, out var hoeOfferBar);
-            var hoeTimer = TimerPanel("HoeTimer", 610f, out var hoeTimerAnimator, out var hoeTimerText);
+                var timerHolder = Pin(NodeAt(timerName, hud, x, hudRow2 - 90f, 130f, 50f).transform, 0f, 0.5f).gameObject;
+                var panel = ImageAt(timerName + "Panel", timerHolder.transform, x, hudRow2 - 90f, 130f, 50f, "timer");
+                Ui.Set(gamePlayUI, field.ToLowerInvariant() + "TimerText", TextAt(timerName + "Text", panel.transform, x, hudRow2 - 90f, 130f, 50f, "", null, 30));
+                panel.gameObject.SetActive(false);
+                Ui.Set(gamePlayUI, "animator" + field + "Timer", Clip(timerHolder, panel.gameObject));
+                Ui.Set(gamePlayUI, "back" + field + "Timer", panel.gameObject);
+            }
+            Offer("OfferRipening", "RipeningTimer", 330f, "Maturation");
+            Offer("OfferWatering", "WateringTimer", 470f, "Poliv");
+            Offer("OfferHoe", "HoeTimer", 610f, "Motiga");
 
             // Double income: the x2 button, then its timer, with "add minutes" offered later.
             float x2X = W - 110f;
@@ -482,30 +476,6 @@ namespace Player
             Ui.Set(gamePlayUI, "backMoneyX2Timer", moneyX2TimerPanel.gameObject);
             Ui.Set(gamePlayUI, "animatorMoneyX2Timer", moneyX2TimerAnimator);
             Ui.Set(gamePlayUI, "moneyX2TimerText", moneyX2TimerText);
-
-            Ui.Set(gamePlayUI, "backMaturationTimer", ripeningTimer);
-            Ui.Set(gamePlayUI, "animatorBoosterMaturation", ripeningAnimator);
-            Ui.Set(gamePlayUI, "animatorBoosterIconMaturation", ripeningIconAnimator);
-            Ui.Set(gamePlayUI, "animatorMaturationTimer", ripeningTimerAnimator);
-            Ui.Set(gamePlayUI, "boosterMaturationButton", ripeningButton);
-            Ui.Set(gamePlayUI, "boosterMaturationProgressBar", ripeningBar);
-            Ui.Set(gamePlayUI, "maturationTimerText", ripeningTimerText);
-
-            Ui.Set(gamePlayUI, "backPolivTimer", wateringTimer);
-            Ui.Set(gamePlayUI, "animatorBoosterPoliv", wateringAnimator);
-            Ui.Set(gamePlayUI, "animatorBoosterIconPoliv", wateringIconAnimator);
-            Ui.Set(gamePlayUI, "animatorPolivTimer", wateringTimerAnimator);
-            Ui.Set(gamePlayUI, "boosterPolivButton", wateringButton);
-            Ui.Set(gamePlayUI, "boosterPolivProgressBar", wateringBar);
-            Ui.Set(gamePlayUI, "polivTimerText", wateringTimerText);
-
-            Ui.Set(gamePlayUI, "backMotigaTimer", hoeTimer);
-            Ui.Set(gamePlayUI, "animatorBoosterMotiga", hoeOfferAnimator);
-            Ui.Set(gamePlayUI, "animatorBoosterIconMotiga", hoeOfferIconAnimator);
-            Ui.Set(gamePlayUI, "animatorMotigaTimer", hoeTimerAnimator);
-            Ui.Set(gamePlayUI, "boosterMotigaButton", hoeOfferButton);
-            Ui.Set(gamePlayUI, "boosterMotigaProgressBar", hoeOfferBar);
-            Ui.Set(gamePlayUI, "motigaTimerText", hoeTimerText);
 
             // The offers' timing, as the game's defaults: appear after 30 s, offered for 15 s, run 60 s.
             Ui.Set(gamePlayUI, "defaultTimeOfAppearance", 30f);
