@@ -6,16 +6,18 @@ using System.Collections.Generic;
 
 public static class Extentions
 {
+    // One generator for all shuffles, so two lists shuffled in quick succession get different orders.
+    static readonly Random rng = new Random();
+
     public static int TryParseInt(this string s, int defaultResult = 0)
     {
         int result = defaultResult;
-        int.TryParse(s, out result);
+        if (!int.TryParse(s, out result)) result = defaultResult;
         return result;
     }
     
     public static void Shuffle<T>(this List<T> list)
     {
-        Random rng = new Random();
         int n = list.Count;
         while (n > 1)
         {

@@ -86,13 +86,18 @@ namespace Tests
         }
 
         [Fact]
-        public void PowMultipliesInPlace()
+        public void PowAndReadsFollowTheValue()
         {
             var three = new UnityBigInteger(3);
             Assert.Equal("27", three.Pow(3).ToString);
-            Assert.Equal("27", three.ToString);
+            Assert.Equal("3", three.ToString);
             Assert.Equal("2", new UnityBigInteger(2).Pow(1).ToString);
             Assert.True(new UnityBigInteger(5).Pow(0) == 1);
+
+            // As restored by the serializer or edited in the inspector: only the string is set.
+            var restored = new UnityBigInteger { cachedString = "1500" };
+            Assert.Equal("1.50K", restored.Short);
+            Assert.Equal("2250000", restored.Pow(2).ToString);
         }
     }
 }

@@ -55,12 +55,12 @@ namespace Numerics
         }
         public string Short
         {
-            // Reads bigInt directly, without the resync that Value does.
-            get  { return bigInt.Short(); }
+            // Reads through Value, so a changed serialized string is parsed first.
+            get  { return Value.Short(); }
         }
         public string ToString
         {
-            get  { return bigInt.ToString(); }
+            get  { return Value.ToString(); }
         }
         public void UpdateCachedString()
         {
@@ -81,18 +81,18 @@ namespace Numerics
             if (power == 0)
                 return 1;
 
-            BigInteger value = this.bigInt;
-            // Multiplies bigInt in place, so this instance also ends up holding the power. For
-            // example, 3 with power 3 becomes 9, then 27. A power of 1 or less leaves the value
-            // unchanged.
+            BigInteger value = this.Value;
+            // Multiplies a copy, so this instance keeps its value. For example, 3 with power 3
+            // becomes 9, then 27. A power of 1 or less gives the value itself.
+            BigInteger result = value;
             for (BigInteger i = 0; i < power - 1; i++)
-                this.bigInt *= value;
+                result *= value;
 
-            return new UnityBigInteger(this.bigInt);
+            return new UnityBigInteger(result);
         }
         public BigInteger Length()
         {
-            BigInteger val = this.bigInt;
+            BigInteger val = this.Value;
             BigInteger length = 0;
             // Counts decimal digits by repeated division by 10: 1234 gives 4, while zero and
             // negative values give 0.
