@@ -71,9 +71,10 @@ public class BoosterInformation : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores the saved countdown minus the seconds that GamePlay reports as elapsed. For
-    /// example, 300 saved minus 120 elapsed resumes at 180; 300 minus 400 resets to the default
-    /// timer and switches the booster off.
+    /// Restores the saved countdown, minus the seconds that GamePlay reports as elapsed if the
+    /// booster is active. For example, 300 saved minus 120 elapsed resumes at 180; 300 minus 400
+    /// resets to the default timer and switches the booster off. An inactive booster keeps its
+    /// saved time.
     /// </summary>
     void LoadPrefs()
     {
@@ -95,7 +96,7 @@ public class BoosterInformation : MonoBehaviour
             // A saved value of zero or less means the countdown had already finished.
             if (tempSeconds > 0)
             {
-                tempSeconds -= GamePlay.Instance.GetSeconds;
+                if (isBoosterActive) tempSeconds -= GamePlay.Instance.GetSeconds;
                 if (tempSeconds > 0)
                 {
                     currentTimer = tempSeconds;
@@ -217,8 +218,8 @@ public class BoosterInformation : MonoBehaviour
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, (bool b)=> 
             {
-                // The callback's bool result is not checked.
-                if (!shapeInfo.BoosterBlockInfo.IsBoosterActive)
+                // Only a completed ad (true) grants the booster.
+                if (b && !shapeInfo.BoosterBlockInfo.IsBoosterActive)
                 {
                     currentTimer = shapeInfo.BoosterBlockInfo.DefaultBoosterTimer;
                     shapeInfo.BoosterBlockInfo.IsBoosterActive = true;

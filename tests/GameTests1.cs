@@ -181,6 +181,7 @@ namespace Tests
             Assert.DoesNotMatch("SprayerAnimation|ScarecrowAnimation", o);
             P.Has(P.Card(o, "sprayer"), "image LockPanel", "text BoosterTimer \"01 : 00\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
             P.Has(P.Card(o, "scarecrow"), "text BoosterTimer \"01 : 30\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
+            Assert.Equal("f60", P.Prefs(data, "CurrentTimeGardenGnome")[0]);   // never active: no time away taken off at the starts
         }
 
         [Fact]
