@@ -73,7 +73,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     private int tutorialTapBlock = 0;
 
     private int prevGameBoardIndex = -1;
-    private int prevShapeIndex = -1;
+    private TempShapeInforamtion prevShape = null;
     private int speedInex = -1;
 
     [Header("Урон от мотыги")]
@@ -638,8 +638,9 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                                 PlayerData.Instance.Vibration();
 
                                 // A repeated tap on the same plant cancels the pending reset, so
-                                // the new 0.5 s boost is not cut short by the earlier one.
-                                if (prevShapeIndex == speedInex && CurrentGameBoardId == prevGameBoardIndex)
+                                // the new 0.5 s boost is not cut short by the earlier one. The
+                                // plant is compared as an entry, as a removal shifts the indexes.
+                                if (prevShape == TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[speedInex] && CurrentGameBoardId == prevGameBoardIndex)
                                 {
                                     if (stopSpeedCoroutine != null)
                                         StopCoroutine(stopSpeedCoroutine);
@@ -647,7 +648,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                                 stopSpeedCoroutine = StartCoroutine(cr_stopSpeed(CurrentGameBoardId, speedInex));
 
                                 prevGameBoardIndex = CurrentGameBoardId;
-                                prevShapeIndex = speedInex;
+                                prevShape = TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[speedInex];
                             }
                         }
                     }
@@ -892,8 +893,11 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                         {
                             SetImageToPlacingBlocks();
                             // A release inside the bounds but on no valid cell puts the lifted
-                            // shape back on its old cells.
+                            // shape back on its old cells, and a booster's effect, cancelled on
+                            // lifting, is applied again.
                             TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[blockIndex].BackBlockShape = backBlockShape;
+                            if (currentShape.isBooster)
+                                GamePlayMathematics.Instance.BoostersUse(CurrentGameBoardId, blockIndex, currentShape.BoosterType);
                         }
                     }
                     gameBoardGenerator.SaveGame();
@@ -1170,13 +1174,13 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 {
                     TempShapeInforamtion tempShapeInformation = TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i];
 
-                    // A booster placement is matched by the booster type of its first cell, so the
-                    // first placement of that type on this board is the one rotated.
-                    if (tempShapeInformation.Shape.isBooster && tempShapeInformation.BlockMatrixList[0].CurrentBoosterType == checkBlock.CurrentBoosterType)
+                    // A booster placement is matched by its cells, so the tapped placement is the
+                    // one rotated, also when the board holds others of its type.
+                    if (tempShapeInformation.Shape.isBooster && tempShapeInformation.BlockMatrixList.Contains(checkBlock))
                     {
-                        // The form index steps forward and wraps to 0 after the last form. For
-                        // example, with 4 forms, index 3 becomes 0.
-                        tempShapeInformation.Shape.CurrentIndexForms = tempShapeInformation.Shape.CurrentIndexForms < tempShapeInformation.Shape.ShapeFormsList.Count - 1 ? tempShapeInformation.Shape.CurrentIndexForms + 1 : 0;
+                        // The placement's own form index steps forward and wraps to 0 after the
+                        // last form. For example, with 4 forms, index 3 becomes 0.
+                        tempShapeInformation.Shape.CurrentIndexForms = tempShapeInformation.CurrentIndexForm < tempShapeInformation.Shape.ShapeFormsList.Count - 1 ? tempShapeInformation.CurrentIndexForm + 1 : 0;
 
                         int itemIndex = BlockShapeSpawner.Instance.ShapeInfoList.FindIndex(info => info.BoosterType == checkBlock.CurrentBoosterType);
                         if (itemIndex != -1)
@@ -1219,8 +1223,8 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                             TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock.Clear();
                         }
                         GamePlayMathematics.Instance.BoostersUse(CurrentGameBoardId, i, TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType);
-                        // Setting i to Count ends the loop after the first matching booster has
-                        // been rotated and saved.
+                        // Setting i to Count ends the loop after the tapped booster has been
+                        // rotated and saved.
                         i = TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList.Count;
                         gameBoardGenerator.SaveGame();
                     }

@@ -168,12 +168,14 @@ namespace Tests
         public void Job11_Booster_ActivatePlaceActsOnFacedCropRotateExpire()
         {
             var data = P.Skipped();
-            var s = P.Screens(P.Run(data, "wait 4; drag 150 440 200 1340; click TabBoostersButton; click ActivateButton; drag 150 555 200 1170; screen; wait 0.6; screen; tap 200 1340; screen; scroll BoosterShelf 0; wait 0.2; tap 910 225; drag 150 225 200 1000"));
+            var s = P.Screens(P.Run(data, "wait 4; drag 150 440 200 1340; click TabBoostersButton; click ActivateButton; drag 150 555 200 1170; screen; wait 0.6; screen; drag 200 1340 210 1340; screen; "
+                + "tap 200 1340; screen; scroll BoosterShelf 0; wait 0.2; tap 910 225; drag 150 225 200 1000"));
             P.Has(P.Card(s[1], "sprayer"), "text BoosterTimer \"00 : 59\"", "text BoosterCount \"0/1\"", "button ActivateButton off");
             Assert.DoesNotContain("LockPanel", P.Card(s[1], "sprayer"));
             Assert.Equal("sprayer_used@200,1510 sprayer_used@200,1340", P.At(s[1], "image BackCell"));   // faces up: the crop at (0,0)
             Assert.InRange(P.Fill(s[2], "Ripening") - P.Fill(s[1], "Ripening"), 0.34f, 0.46f);   // 0.6 s at x2 of 3 s
-            Assert.Equal("sprayer_used@200,1340 sprayer_used@370,1340", P.At(s[3], "image BackCell"));   // turned to the right
+            Assert.Equal(P.At(s[1], "image BackCell"), P.At(s[3], "image BackCell"));   // lifted, refused over the crop: back, acting again
+            Assert.Equal("sprayer_used@200,1340 sprayer_used@370,1340", P.At(s[4], "image BackCell"));   // turned to the right
             P.SetPref(data, "CurrentTimeSprayer", "f20");   // far more than a start takes: it runs out in play
             P.SetPref(data, "CurrentTimeScarecrow", "f20");   // placed at (2,0): it faces no cell
             P.SetPref(data, "LastGameTime", P.Now(0));   // no time away: no offline popup
@@ -182,6 +184,12 @@ namespace Tests
             P.Has(P.Card(o, "sprayer"), "image LockPanel", "text BoosterTimer \"01 : 00\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
             P.Has(P.Card(o, "scarecrow"), "text BoosterTimer \"01 : 30\"", "text BoosterCount \"1/1\"", "button ActivateButton on");
             Assert.Equal("f60", P.Prefs(data, "CurrentTimeGardenGnome")[0]);   // never active: no time away taken off at the starts
+            var two = P.Skipped();   // two uses per booster: the tapped sprayer turns, from its own form
+            var save = Path.Combine(two, "harvest_version2.json");
+            File.WriteAllText(save, File.ReadAllText(save).Replace("\"MaxBoosterCount\": 1", "\"MaxBoosterCount\": 2"));
+            var t = P.Screens(P.Run(two, "wait 4; drag 150 440 200 1340; click TabBoostersButton; click ActivateButton; drag 150 555 200 1170; drag 150 555 200 1000; tap 200 1170; screen; tap 200 1340; screen"));
+            Assert.Equal("sprayer_used@200,1510 sprayer_used@200,1170 sprayer_used@370,1170", P.At(t[1], "image BackCell"));   // (2,0) turned right, (1,0) still on the crop
+            Assert.Equal("sprayer_used@370,1340 sprayer_used@200,1170 sprayer_used@370,1170", P.At(t[2], "image BackCell"));   // then (1,0) turned right
         }
 
         [Fact]
