@@ -212,9 +212,9 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 						tempShapeInforamtion.CurrentRipeningTime = loadGameBoardInfo[i].GameShapeInfoList[j].CurrentRipeningTime;
 						tempShapeInforamtion.SpeedRipeningTime = loadGameBoardInfo[i].GameShapeInfoList[j].SpeedRipeningTime;
 						tempShapeInforamtion.IsBoosterSaveInfo = loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo;
-						// Boosters are found by BlockID in BoosterInfoList, but that index is then
-						// used on ShapeInfoList; ShapeInfoList also throws on an index of -1.
-						int num = ((!loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo) ? BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId) : BlockShapeSpawner.Instance.BoosterInfoList.FindIndex((BoosterInfo info) => info.BlockID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId));
+						// Boosters are found by their BlockID among the shelf's booster shapes in
+						// ShapeInfoList, the list the index is used on.
+						int num = ((!loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo) ? BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId) : BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.isBooster && info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId));
 						tempShapeInforamtion.Shape = BlockShapeSpawner.Instance.ShapeInfoList[num];
 						tempShapeInforamtion.CurrentIndexForm = loadGameBoardInfo[i].GameShapeInfoList[j].ShapeFormIndex;
 						BlockShapeSpawner.Instance.ShapeInfoList[num].CurrentIndexForms = 0;
