@@ -660,7 +660,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
             animatorMaturationTimer.SetTrigger("Appear");
             animatorBoosterMaturation.SetTrigger("Hide");
 
-            maturationTimerText.text = currentTimerSecond.ToString();
+            maturationTimerText.text = Mathf.RoundToInt(currentTimeBoostMaturation).ToString();
             MaturationBoostActive = true;
             isStartTimePolivBooster = true;
 
@@ -681,7 +681,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
                 animatorMaturationTimer.SetTrigger("Appear");
                 animatorBoosterMaturation.SetTrigger("Hide");
 
-                maturationTimerText.text = currentTimerSecond.ToString();
+                maturationTimerText.text = Mathf.RoundToInt(currentTimeBoostMaturation).ToString();
                 MaturationBoostActive = true;
                 isStartTimePolivBooster = true;
 
