@@ -122,9 +122,8 @@ namespace Assets.Scripts.MenuGui.MainGuiMenu
             {
                 if (screen is T)
                 {
-                    // Compares against the first T found only; if no screen is active yet,
-                    // activeScreen is null and this throws.
-                    return activeScreen.Equals(screen);
+                    // Compares against the first T found only; false while no screen is active.
+                    return activeScreen && activeScreen.Equals(screen);
                 }
             }
 
