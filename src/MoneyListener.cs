@@ -21,4 +21,8 @@ public class MoneyListener : MonoBehaviour
     private void MoneyUpdate(string value){
         MoneyText.text = new UnityBigInteger(value).Short;
     }
+
+    void OnDestroy(){
+        ObserverPattern.instance.OnChangeMoneyAction -= MoneyUpdate;
+    }
 }
