@@ -245,13 +245,16 @@ namespace Tests
 
     public class GameTests1Slips
     {
-        [Fact] // buttons follow the money after a purchase too
+        [Fact] // buttons follow the money after a purchase too: of 700 coins each upgrade leaves less than its next cost (400 < 451, 200 < 301, 100 < 150)
         public void HoeUpgradeButton_OffWhenTheNextCostIsUnaffordable()
         {
-            var o = P.Run(P.Skipped(), "wait 0.3; click TabHoeButton; click BaseDamageUpgradeButton; click CriticalChanceUpgradeButton; " + P.Times(3, "click CriticalMultiplierUpgradeButton")
-                + "screen HoePanel; click CriticalMultiplierUpgradeButton; screen");
-            P.Has(o, "button CriticalMultiplierUpgradeButton off", "button CriticalMultiplierUpgradeButton is not interactable");
-            Assert.Equal("Lvl. 4", P.Text(o, "CriticalMultiplierLevelText"));
+            var data = P.Skipped();
+            P.SetPref(data, "GlobalMoney", "s700");
+            var o = P.Run(data, "wait 0.3; click TabHoeButton; click CriticalMultiplierUpgradeButton; screen CriticalMultiplierUpgradeButton; click CriticalChanceUpgradeButton; "
+                + "screen CriticalChanceUpgradeButton; click BaseDamageUpgradeButton; screen BaseDamageUpgradeButton; click BaseDamageUpgradeButton; screen MoneyText");
+            Assert.Equal(new[] { "CriticalMultiplierUpgradeButton off", "CriticalChanceUpgradeButton off", "BaseDamageUpgradeButton off", "BaseDamageUpgradeButton is" },
+                Out.Lines(o, "button ").Select(l => string.Join(" ", l.Split(' ')[1..3])));
+            Assert.Equal("100", P.Text(o, "MoneyText"));
         }
     }
 }
