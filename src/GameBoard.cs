@@ -102,11 +102,11 @@ public class GameBoard : MonoBehaviour
         if (fieldClosed != null)
         {
 
-            // Rect is a struct, so this line works on a copy. Setting its size does not resize
-            // fieldClosed.
-            var rect = fieldClosed.GetComponent<RectTransform>().rect;
+            // Sizes the lock overlay to the cells' area.
+            var rect = fieldClosed.GetComponent<RectTransform>();
 
-            rect.size = new Vector2(adaptationFields.GetComponent<RectTransform>().rect.size.x, adaptationFields.GetComponent<RectTransform>().rect.size.y);
+            rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, adaptationFields.GetComponent<RectTransform>().rect.size.x);
+            rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, adaptationFields.GetComponent<RectTransform>().rect.size.y);
 
         }
     }
@@ -368,9 +368,9 @@ public class GameBoard : MonoBehaviour
 
                 for (int i = 0; i < garbageConfig.GarbageInfoList[count].SpawnCount; i++)
                 {
-                    // Random.Range with ints excludes the upper bound, so the last free cell is
-                    // never chosen here. If usedBlockList is empty, the index is out of range.
-                    Block randBlock = usedBlockList[UnityEngine.Random.Range(0, usedBlockList.Count - 1)];
+                    // Random.Range with ints excludes the upper bound, so any free cell can be
+                    // chosen. If usedBlockList is empty, the index is out of range.
+                    Block randBlock = usedBlockList[UnityEngine.Random.Range(0, usedBlockList.Count)];
                     var garbageInfo = garbageConfig.GetGarbage(garbageConfig.GarbageInfoList[count].GargabeType);
                     if (garbageInfo == null)
                     {
