@@ -3,8 +3,8 @@
  * Init fills one of two lists: GameObjects for the horizontal path or GameBoards for the vertical
  * path, and the vertical path also aligns to the last board at start. Update then runs
  * ScaleObjects and SliderMagnet every frame. Both split the scrollbar range into equal steps of
- * 1/(count-1) and treat the value as belonging to item i when it lies in (step/2 + (i-1)*step,
- * step/2 + i*step].
+ * 1/(count-1), or 1 for a single item, and treat the value as belonging to item i when it lies in
+ * (step/2 + (i-1)*step, step/2 + i*step].
  */
 using System;
 using System.Collections.Generic;
@@ -56,7 +56,8 @@ public class SliderMenuOld : MonoBehaviour
     /// </summary>
     public List<GameBoard> _slidesGameBoards;
     /// <summary>
-    /// Equals 1/(count-1); for example, 5 items give 0.25, so item i sits at i*0.25.
+    /// Equals 1/(count-1), or 1 for a single item; for example, 5 items give 0.25, so item i sits
+    /// at i*0.25.
     /// </summary>
     private float _scrollStep;
     private ScrollRect _scrollRect;
@@ -135,7 +136,7 @@ public class SliderMenuOld : MonoBehaviour
         }
 
         //перерасчитыввем шаг
-        _scrollStep = 1f / (_slidesGameBoards.Count - 1);
+        _scrollStep = 1f / Mathf.Max(1, _slidesGameBoards.Count - 1);
     }
 
     public void ClearContainer()
@@ -215,11 +216,11 @@ public class SliderMenuOld : MonoBehaviour
         // count.
         if (_slides.Count > 0 && _slidesGameBoards.Count <= 0)
         {
-            _scrollStep = 1f / (_slides.Count - 1);
+            _scrollStep = 1f / Mathf.Max(1, _slides.Count - 1);
         }
         else
         {
-            _scrollStep = 1f / (_slidesGameBoards.Count - 1);
+            _scrollStep = 1f / Mathf.Max(1, _slidesGameBoards.Count - 1);
         }
         // Snapping runs only while no mouse button is held, or on touch devices while no finger is
         // down.
@@ -311,7 +312,7 @@ public class SliderMenuOld : MonoBehaviour
 
     private void StartPosition()
     {
-        _scrollStep = 1f / (_slidesGameBoards.Count - 1);
+        _scrollStep = 1f / Mathf.Max(1, _slidesGameBoards.Count - 1);
 
         // A fast start leaves the rate at 0; a slow one uses _margnetTransition.
         if (_scrollRect.velocity.y > _velocityFreeScroll || _scrollRect.velocity.y < -_velocityFreeScroll) //если юзер установил большой импульс то свобдоное скролирование
