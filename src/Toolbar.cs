@@ -111,10 +111,12 @@ public class Toolbar : Singleton<Toolbar>
         if (HoeButton != null)
         {
             HoeButton.interactable = true;
+            HoeButton.GetComponentInChildren<Text>().color = TextColorActive;
         }
         if (BoostersButton != null)
         {
             BoostersButton.interactable = true;
+            BoostersButton.GetComponentInChildren<Text>().color = TextColorActive;
         }
     }
 
