@@ -513,7 +513,7 @@ namespace Player
             tutorial.EndTime = 2f;
 
             // ---------------------------------------------------------------- cockroach
-            // The creature comes before its manager, so its Start (which measures the view) runs first.
+            // The creature measures the view in its Awake, before its manager's Start parks it.
             var roachLayer = Layer("CockroachLayer", ct);
             // Its first walk goes from where it is parked (left of the view) to this point.
             var roachButton = Pin(ButtonAt("Cockroach", roachLayer, 100f, 300f, 120f, 120f), 0f, 0f);

@@ -24,10 +24,10 @@ public class CockroachScript : MonoBehaviour
     private bool canMove = true;
     private Animator anim;
 
-    void Start()
+    void Awake()
     {
-        // The view bounds are computed once, so changing the screen size or moving the camera
-        // later is not reflected.
+        // The view bounds are computed once, before the manager's Start can deactivate the
+        // creature, so changing the screen size or moving the camera later is not reflected.
         camBounds = OrthographicBounds(GameController.Instance.MainCamera);
         target = transform.position;
         currentWaitTimeInSeconds = defaultWaitTimeInSeconds;
