@@ -129,6 +129,8 @@ public class ScreenTutorial : Singleton<ScreenTutorial>
     {
         StepIndex++;
         Singleton<GamePlay>.Instance.TutorialStep = StepIndex;
+        PlayerPrefs.SetInt("StepIndex", StepIndex);
+        PlayerPrefs.Save();
         if (StepIndex > 11)
         {
             PlayerPrefs.SetInt("IsTutorial", 0);
