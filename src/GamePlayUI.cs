@@ -677,6 +677,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 backMaturationTimer.SetActive(true);
                 animatorMaturationTimer.SetTrigger("Appear");
                 animatorBoosterMaturation.SetTrigger("Hide");
@@ -719,6 +720,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 backPolivTimer.SetActive(true);
                 animatorPolivTimer.SetTrigger("Appear");
                 animatorBoosterPoliv.SetTrigger("Hide");
@@ -758,6 +760,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 backMotigaTimer.SetActive(true);
                 animatorMotigaTimer.SetTrigger("Appear");
                 animatorBoosterMotiga.SetTrigger("Hide");
@@ -802,6 +805,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         { 
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 currentTimerSecond = defaultTimerSecond;
                 UpdateTimer(currentTimerSecond, moneyX2TimerText);
 
@@ -889,6 +893,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 currentTimerSecond += addTimerSecond;
 
                 animatorMoneyX2AddMin.SetTrigger("Hide");

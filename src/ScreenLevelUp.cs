@@ -85,9 +85,9 @@ public class ScreenLevelUp : ScreenGUI
         }
         else
         {
-            // The reward is paid inside the callback, whatever value b holds.
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 // Tripled reward, e.g. 1000 exp needed gives 500 * 3 = 1500.
                 UnityBigInteger income = new UnityBigInteger(PlayerData.Instance.NeedGlobalLevelExp) / 2;
                 income *= 3;

@@ -70,6 +70,7 @@ public class ScreenPassiveIncomeExample : ScreenGUI
         {
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo, b =>
             {
+                if (!b) return;   // only a completed ad grants the reward
                 PlayerData.Instance.Vibration();
                 incomeValue *= 3;
                 PlayerData.Instance.ChangeMoney(incomeValue.ToString, true);

@@ -87,11 +87,11 @@ public class ScreenRaven : ScreenGUI
         }
         else
         {
-            // Payment happens only in the ad callback; the callback's bool argument is not
-            // checked.
+            // Payment happens only in the ad callback.
             AdsController.Instance().ShowAd(AdsProvider.AdType.unskipablevideo,
                 b =>
                 {
+                    if (!b) return;   // only a completed ad grants the reward
                     var income = getIncomeX3;
                     PlayerData.Instance.ChangeMoney(income.ToString,false);
                     if (goldParticle != null)
