@@ -230,9 +230,7 @@ public class AdmobAdsProvider : AdsProvider
         {
             yield return null;
         }
-        // A type with no loaded ad still holds this flag true, so the coroutine and any later
-        // full-screen show wait until some close or reward callback clears it.
-        waitingForAdEnd = true;
+        // Only a show sets the flag, so a type with no loaded ad reports false at once.
         result = false;
 
         if (type == AdsProvider.AdType.interstitial || type == AdsProvider.AdType.skipablevideo)
@@ -240,6 +238,7 @@ public class AdmobAdsProvider : AdsProvider
             if (interstitial.IsLoaded())
             {
                 showing = true;
+                waitingForAdEnd = true;
                 interstitial.Show();
             }
         }
@@ -248,6 +247,7 @@ public class AdmobAdsProvider : AdsProvider
             if (rewardBasedVideo.IsLoaded())
             {
                 showing = true;
+                waitingForAdEnd = true;
                 rewardBasedVideo.Show();
             }
         }
