@@ -134,8 +134,8 @@ public class AdmobAdsProvider : AdsProvider
             bannerView.OnAdLeavingApplication += this.HandleAdLeftApplication;
 
         }
-        // Create an empty ad request.
-        AdRequest request = new AdRequest.Builder().Build();
+        // Create an ad request.
+        AdRequest request = CreateAdRequest();
 
         // Load the banner with the request.
         bannerView.LoadAd(request);

@@ -111,6 +111,7 @@ namespace Tests
             string id = " " + Id + "3";
             Out.InOrder(o, "Show AdmobAdsProvider\n[ads] rewarded video opening" + id, "[ads] rewarded video started" + id, "[ads] rewarded video rewarded reward x1" + id,
                 "[ads] rewarded video closed" + id, "text ReadyLabel \"Not ready\"", "[ads] rewarded video loaded" + id, "text ReadyLabel \"Ready\"");
+            Assert.Contains("[ads] banner loaded " + Id + "1 (max_ad_content_rating=G)", o);   // the banner request carries the content rating too
         }
 
         [Theory]
