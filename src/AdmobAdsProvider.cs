@@ -82,8 +82,9 @@ public class AdmobAdsProvider : AdsProvider
         RequestRewardBasedVideo();
 
         // Registered with the base update delegate, which AdsController calls every frame only
-        // while this provider is enabled, so retry timers pause while it is disabled.
-        update += Update;
+        // while this provider is enabled, so retry timers pause while it is disabled. Not named
+        // Update, which the engine would call a second time each frame.
+        update += UpdateTimers;
         inited = true;
     }
 
@@ -296,7 +297,7 @@ public class AdmobAdsProvider : AdsProvider
         return false;
     }
 
-    private void Update()
+    private void UpdateTimers()
     {
         if (requestBanner)
         {

@@ -168,7 +168,7 @@ namespace Tests
         public void Job11_Booster_ActivatePlaceActsOnFacedCropRotateExpire()
         {
             var data = P.Skipped();
-            var s = P.Screens(P.Run(data, "wait 4; drag 150 440 200 1340; click TabBoostersButton; click ActivateButton; drag 150 555 200 1170; screen; wait 0.6; screen; tap 200 1340; screen; scroll BoosterShelf 0; wait 0.2; tap 910 225; drag 150 225 200 1000"));
+            var s = P.Screens(P.Run(data, "wait 4; drag 150 440 200 1340; click TabBoostersButton; click ActivateButton; drag 150 555 200 1170; screen; wait 0.6; screen; tap 200 1340; screen; scroll BoosterShelf 0; wait 1.5; tap 910 225; drag 150 225 200 1000"));   // the rewarded video loads again 2 s after the sprayer's
             P.Has(P.Card(s[1], "sprayer"), "text BoosterTimer \"00 : 59\"", "text BoosterCount \"0/1\"", "button ActivateButton off");
             Assert.DoesNotContain("LockPanel", P.Card(s[1], "sprayer"));
             Assert.Equal("sprayer_used@200,1510 sprayer_used@200,1340", P.At(s[1], "image BackCell"));   // faces up: the crop at (0,0)
