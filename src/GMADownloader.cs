@@ -161,9 +161,9 @@ public class GMADownloader : MonoBehaviour
                 onDownloadError(www);
             }
         }
-        if (downloadingFiles.Contains(url))
+        if (downloadingFiles.Contains(prms.url))
         {
-            downloadingFiles.Remove(url);
+            downloadingFiles.Remove(prms.url);
         }
         // A callback may already have disposed the WWW; any exception from disposing again is
         // swallowed.
