@@ -148,7 +148,9 @@ public class OwnAdsProvider : AdsProvider
         // The storing result is not checked, so the ad still becomes ready when caching fails.
         StoreFile(www, fname, out path);
         imageReady = true;
-        img.sprite = Sprite.Create(www.texture, Rect.MinMaxRect(0, 0, www.texture.width, www.texture.height), Vector2.zero);
+        // Each read of www.texture decodes a new texture, so it is read once.
+        Texture2D texture = www.texture;
+        img.sprite = Sprite.Create(texture, Rect.MinMaxRect(0, 0, texture.width, texture.height), Vector2.zero);
 
         float ratio = (float)Screen.width / (float)Screen.height;
         float imgRatio = img.sprite.textureRect.width / img.sprite.textureRect.height;
@@ -299,9 +301,8 @@ public class OwnAdsProvider : AdsProvider
 
     public void GoToUrl()
     {
-        // Scheduled before Close, so the store page opens 0.1 seconds later, after the scene,
-        // audio and time scale have been restored.
-        Invoke("OpenURL", 0.1f);
+        // Opened at once: a delayed Invoke runs on scaled time, which Close may restore to zero.
+        OpenURL();
         Close();
     }
 
