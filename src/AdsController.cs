@@ -46,11 +46,6 @@ public class AdsController : MonoBehaviour
 
     private void Awake()
     {
-        // Every instance subscribes, including a duplicate about to be destroyed.
-        SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1)
-       {
-           OnLevelWasLoaded2(arg0.buildIndex);
-       };
         if (_instance != null && _instance != this)
         {
             DestroyImmediate(gameObject);
@@ -59,6 +54,11 @@ public class AdsController : MonoBehaviour
         {
             _instance = this;
             DontDestroyOnLoad(_instance.gameObject);
+            // Only the kept instance subscribes; a duplicate destroyed above would stay subscribed.
+            SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1)
+           {
+               OnLevelWasLoaded2(arg0.buildIndex);
+           };
         }
     }
 
@@ -244,6 +244,8 @@ public class AdsController : MonoBehaviour
 
     private void OnLevelWasLoaded2(int level)
     {
+        // No settings asset (which InitializeCoroutine allows) means no scene rules.
+        if (adsSettings == null) return;
         if (enableLogs)
             Logger.Instance().Log("Level was loaded " + adsSettings.ShouldShowTopBanner(level) + " " + adsSettings.ShouldShowInterstitial(level));
         if (adsSettings.ShouldShowTopBanner(level))
