@@ -82,8 +82,9 @@ public class AdmobAdsProvider : AdsProvider
         RequestRewardBasedVideo();
 
         // Registered with the base update delegate, which AdsController calls every frame only
-        // while this provider is enabled, so retry timers pause while it is disabled.
-        update += Update;
+        // while this provider is enabled, so retry timers pause while it is disabled. Not named
+        // Update, which the engine would call a second time each frame.
+        update += UpdateTimers;
         inited = true;
     }
 
@@ -134,8 +135,8 @@ public class AdmobAdsProvider : AdsProvider
             bannerView.OnAdLeavingApplication += this.HandleAdLeftApplication;
 
         }
-        // Create an empty ad request.
-        AdRequest request = new AdRequest.Builder().Build();
+        // Create an ad request.
+        AdRequest request = CreateAdRequest();
 
         // Load the banner with the request.
         bannerView.LoadAd(request);
@@ -230,9 +231,7 @@ public class AdmobAdsProvider : AdsProvider
         {
             yield return null;
         }
-        // A type with no loaded ad still holds this flag true, so the coroutine and any later
-        // full-screen show wait until some close or reward callback clears it.
-        waitingForAdEnd = true;
+        // Only a show sets the flag, so a type with no loaded ad reports false at once.
         result = false;
 
         if (type == AdsProvider.AdType.interstitial || type == AdsProvider.AdType.skipablevideo)
@@ -240,6 +239,7 @@ public class AdmobAdsProvider : AdsProvider
             if (interstitial.IsLoaded())
             {
                 showing = true;
+                waitingForAdEnd = true;
                 interstitial.Show();
             }
         }
@@ -248,6 +248,7 @@ public class AdmobAdsProvider : AdsProvider
             if (rewardBasedVideo.IsLoaded())
             {
                 showing = true;
+                waitingForAdEnd = true;
                 rewardBasedVideo.Show();
             }
         }
@@ -296,7 +297,7 @@ public class AdmobAdsProvider : AdsProvider
         return false;
     }
 
-    private void Update()
+    private void UpdateTimers()
     {
         if (requestBanner)
         {
