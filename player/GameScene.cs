@@ -281,16 +281,23 @@ namespace Player
             Ui.Set(hoePanel, "chanceCriticalLocalization", "chanceCriticalText");
 
             // Boosters panel: the booster shelf, its cards in slots stacked by BoostersVerticalGroup.
-            var boostersPanelImage = Anchor(ImageAt("BoostersPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
-            var boostersPanelGo = boostersPanelImage.gameObject;
+            // A tab's panel and its shelf: a vertical scroll view clipped to itself.
+            ScrollRect Shelf(string panelName, string shelfName)
+            {
+                var panel = Anchor(ImageAt(panelName, tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
+                var shelfImage = Anchor(ImageAt(shelfName, panel.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
+                var shelf = shelfImage.gameObject.AddComponent<ScrollRect>();
+                shelf.horizontal = false;
+                shelf.vertical = true;
+                shelf.viewport = (RectTransform)shelfImage.transform;
+                shelfImage.gameObject.AddComponent<RectMask2D>();
+                return shelf;
+            }
+            var boosterShelf = Shelf("BoostersPanel", "BoosterShelf");
+            var boosterShelfImage = boosterShelf.viewport;
+            var boostersPanelGo = boosterShelfImage.parent.gameObject;
             boostersPanelGo.AddComponent<BoostersPanel>();
             toolbar.BoostersPanel = boostersPanelGo;
-            var boosterShelfImage = Anchor(ImageAt("BoosterShelf", boostersPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
-            var boosterShelf = boosterShelfImage.gameObject.AddComponent<ScrollRect>();
-            boosterShelf.horizontal = false;
-            boosterShelf.vertical = true;
-            boosterShelf.viewport = (RectTransform)boosterShelfImage.transform;
-            boosterShelfImage.gameObject.AddComponent<RectMask2D>();
             int boosterCount = GameAssets.ShapeBlockList.BoosterBlocks.Count;
             Vector2 boosterCardSize = ((RectTransform)GameAssets.BoosterCardPrefab.transform).rect.size;
             const float boosterSpace = 15f;
@@ -325,16 +332,10 @@ namespace Player
             Ui.Set(group, "speed", 2f);
 
             // Saplings panel (last, so it is on top at the start, as Toolbar's default state).
-            var saplingsPanelImage = Anchor(ImageAt("SaplingsPanel", tt, W / 2f, panelCenterY, W, panelH, "panel", true), 0f, 0.5f, 1f, 0.5f);
-            var saplingsPanelGo = saplingsPanelImage.gameObject;
-            toolbar.SaplingsPanel = saplingsPanelGo;
-            var saplingShelfImage = Anchor(ImageAt("SaplingShelf", saplingsPanelGo.transform, W / 2f, panelCenterY, W - 40f, panelH - 20f, "shelf", true), 0f, 0.5f, 1f, 0.5f);
-            var saplingShelf = saplingShelfImage.gameObject.AddComponent<ScrollRect>();
+            var saplingShelf = Shelf("SaplingsPanel", "SaplingShelf");
+            var saplingShelfImage = saplingShelf.viewport;
+            toolbar.SaplingsPanel = saplingShelfImage.parent.gameObject;
             // The cards are stacked from the top down by the content's layout group.
-            saplingShelf.horizontal = false;
-            saplingShelf.vertical = true;
-            saplingShelf.viewport = (RectTransform)saplingShelfImage.transform;
-            saplingShelfImage.gameObject.AddComponent<RectMask2D>();
             var saplingContentGo = Ui.Node("SaplingShelfContent", saplingShelfImage.transform, 0, 0, 0, panelH - 20f);
             var saplingContent = (RectTransform)saplingContentGo.transform;
             saplingContent.anchorMin = new Vector2(0f, 1f);
