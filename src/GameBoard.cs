@@ -150,12 +150,12 @@ public class GameBoard : MonoBehaviour
         {
             // This is the highest FieldId. The field types repeat in order: after the last one the
             // next board starts again at FieldId 0.
-            int fieldCount = PlayerData.Instance.GetFieldConfig.FieldInfoList.Count - 1; 
-            var lastFieldInfo = PlayerData.Instance.GetFieldConfig.GetFieldInfo(GameBoardGenerator.Instance.GetGameBoardList[id - 1].FieldType);
+            int lastFieldId = PlayerData.Instance.GetFieldConfig.FieldInfoList.Count - 1; 
+            var previousFieldInfo = PlayerData.Instance.GetFieldConfig.GetFieldInfo(GameBoardGenerator.Instance.GetGameBoardList[id - 1].FieldType);
             
-            if(lastFieldInfo.FieldId < fieldCount)
+            if(previousFieldInfo.FieldId < lastFieldId)
             {
-                FieldType = PlayerData.Instance.GetFieldConfig.GetFieldInfo(lastFieldInfo.FieldId + 1).FieldType;
+                FieldType = PlayerData.Instance.GetFieldConfig.GetFieldInfo(previousFieldInfo.FieldId + 1).FieldType;
             }
             else
             {
@@ -192,13 +192,13 @@ public class GameBoard : MonoBehaviour
     /// </summary>
     private void UnlockInformation()
     {
-        int currentLVL = 0;
+        int unlockLevel = 0;
         for(int i = 0; i < gameBoardId; i++)
         {
-            currentLVL += 15;
+            unlockLevel += 15;
         }
 
-        unlockLevelText.text = LocalizationManager.GetTranslation(fieldLockTextOne) + " " + currentLVL + " " + LocalizationManager.GetTranslation(fieldLockTextTwo);
+        unlockLevelText.text = LocalizationManager.GetTranslation(fieldLockTextOne) + " " + unlockLevel + " " + LocalizationManager.GetTranslation(fieldLockTextTwo);
     }
 
     private void ColliderEnable(bool enable)
@@ -353,29 +353,29 @@ public class GameBoard : MonoBehaviour
         if (blockList.Count > 0)
         {
             
-            for (int count = 0; count < garbageConfig.GarbageInfoList.Count; count++)
+            for (int typeIndex = 0; typeIndex < garbageConfig.GarbageInfoList.Count; typeIndex++)
             {
-                var oldHealth = GameBoardGenerator.Instance.GetGameBoardList[gameBoardId - 1].GetGarbageHealthInfo;
+                var previousHealthInfo = GameBoardGenerator.Instance.GetGameBoardList[gameBoardId - 1].GetGarbageHealthInfo;
 
                 // The health chain continues from the previous board. The first type starts from
                 // the last health of the previous board, and each later type doubles the type
                 // before it. For example, if the previous board ends at 100, the health values are
                 // 100, 200, 400, and so on.
-                Numerics.UnityBigInteger health = count == 0 ? new Numerics.UnityBigInteger(oldHealth[oldHealth.Count - 1].Health) : new Numerics.UnityBigInteger(garbageHealthInfo[count - 1].Health);
-                if (count > 0)
+                Numerics.UnityBigInteger health = typeIndex == 0 ? new Numerics.UnityBigInteger(previousHealthInfo[previousHealthInfo.Count - 1].Health) : new Numerics.UnityBigInteger(garbageHealthInfo[typeIndex - 1].Health);
+                if (typeIndex > 0)
                     health *= 2;
-                garbageHealthInfo[count].Health = health.ToString;
+                garbageHealthInfo[typeIndex].Health = health.ToString;
 
-                for (int i = 0; i < garbageConfig.GarbageInfoList[count].SpawnCount; i++)
+                for (int i = 0; i < garbageConfig.GarbageInfoList[typeIndex].SpawnCount; i++)
                 {
                     // Random.Range with ints excludes the upper bound, so any free cell can be
                     // chosen. If usedBlockList is empty, the index is out of range.
                     Block randBlock = usedBlockList[UnityEngine.Random.Range(0, usedBlockList.Count)];
-                    var garbageInfo = garbageConfig.GetGarbage(garbageConfig.GarbageInfoList[count].GargabeType);
+                    var garbageInfo = garbageConfig.GetGarbage(garbageConfig.GarbageInfoList[typeIndex].GargabeType);
                     if (garbageInfo == null)
                     {
                         // Stops spawning this type when the config has no entry for it.
-                        i = garbageConfig.GarbageInfoList[count].SpawnCount;
+                        i = garbageConfig.GarbageInfoList[typeIndex].SpawnCount;
                         continue;
                     }
                     GarbageObject garbage = randBlock.blockImage.gameObject.AddComponent<GarbageObject>();
@@ -384,7 +384,7 @@ public class GameBoard : MonoBehaviour
 
                     // If no health entry matches this type, CurrentHealth and DefaultHealth are
                     // left unset.
-                    var indexHealth = garbageHealthInfo.FindIndex((info) => info.GarbageType == garbageConfig.GarbageInfoList[count].GargabeType);
+                    var indexHealth = garbageHealthInfo.FindIndex((info) => info.GarbageType == garbageConfig.GarbageInfoList[typeIndex].GargabeType);
                     if (indexHealth != -1)
                     {
                         Numerics.UnityBigInteger currentHealth = new Numerics.UnityBigInteger(garbageHealthInfo[indexHealth].Health);
