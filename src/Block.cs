@@ -191,10 +191,10 @@ public class Block : MonoBehaviour
     {
         //Визуал отображения созревания фрукта
 
-        var findNum = PlayerData.Instance.ShapeBlocks.FindIndex(info => info.BlockID == blockID);
+        var shapeBlockIndex = PlayerData.Instance.ShapeBlocks.FindIndex(info => info.BlockID == blockID);
 
         // No ShapeBlocks entry has this block's id, so the bar is hidden and emptied.
-        if (findNum == -1)
+        if (shapeBlockIndex == -1)
         {
             backProgressBar.SetActive(false);
             progressBar.fillAmount = 0;
@@ -211,9 +211,9 @@ public class Block : MonoBehaviour
         
             // Example: a progress of 30 with a ripening time of 60 gives a half-filled bar, and at
             // 60 or more the bar drops back to empty.
-            progressBar.fillAmount = progressValue / PlayerData.Instance.ShapeBlocks[findNum].RipeningTime;
+            progressBar.fillAmount = progressValue / PlayerData.Instance.ShapeBlocks[shapeBlockIndex].RipeningTime;
 
-            if (progressValue >= PlayerData.Instance.ShapeBlocks[findNum].RipeningTime)
+            if (progressValue >= PlayerData.Instance.ShapeBlocks[shapeBlockIndex].RipeningTime)
             {
                 progressBar.fillAmount = 0;
             }
