@@ -140,7 +140,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
 
         if (globalLevelUp != null)
         {
-            globalLevelUp.onClick.AddListener(ChangeLevel);
+            globalLevelUp.onClick.AddListener(OpenLevelUpScreen);
         }
 
         // On the first frame the button reflects saved experience. Later changes arrive through
@@ -150,7 +150,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
         moneyX2Button.onClick.AddListener(() =>
         {
             PlayerData.Instance.Vibration();
-            MoneyBoostActive();
+            ActivateMoneyBoost();
 
         });
 
@@ -195,7 +195,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
     /// The button is disabled before saving so a second tap cannot open the level-up screen twice.
     /// Board scrolling is turned off while that screen is shown.
     /// </summary>
-    void ChangeLevel()
+    void OpenLevelUpScreen()
     {
         PlayerData.Instance.Vibration();
         GameBoardGenerator.Instance.GetScrollRect.enabled = false;
@@ -230,8 +230,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
 
         if (interactable && PlayerData.Instance.IsTutorial)
         {
-            Vector3 tutorialPos = globalLevelUp.gameObject.transform.position;
-            ScreenTutorial.Instance.TutorialSteps(tutorialPos, globalLevelUp.gameObject.transform, 8);
+            ScreenTutorial.Instance.TutorialSteps(globalLevelUp.gameObject.transform.position, globalLevelUp.gameObject.transform, 8);
         }
 
         levelUpBlikImage.gameObject.SetActive(interactable);
@@ -781,7 +780,7 @@ public class GamePlayUI : Singleton<GamePlayUI>
     /// Starts double income for defaultTimerSecond seconds. It also restarts the delay before the
     /// add-minutes offer and clears the flag that tracks whether minutes were already added.
     /// </summary>
-    void MoneyBoostActive()
+    void ActivateMoneyBoost()
     {
         if (PlayerData.Instance.IsNoAds)
         {
