@@ -379,8 +379,7 @@ public class ShapeInfo : MonoBehaviour
 		    if (isBooster == true)
 		    {
 			    ShapeFormsList[CurrentIndexForms].BlockList[i].gameObject.transform.parent.gameObject.SetActive(true);
-			    Image tempImage =  ShapeFormsList[CurrentIndexForms].BlockList[i].gameObject.transform.parent.gameObject.GetComponent<Image>();
-			    tempImage.sprite = null;
+			    ShapeFormsList[CurrentIndexForms].BlockList[i].gameObject.transform.parent.gameObject.GetComponent<Image>().sprite = null;
 		    }
 		    else
 		    {
