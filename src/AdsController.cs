@@ -55,9 +55,9 @@ public class AdsController : MonoBehaviour
             _instance = this;
             DontDestroyOnLoad(_instance.gameObject);
             // Only the kept instance subscribes; a duplicate destroyed above would stay subscribed.
-            SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1)
+            SceneManager.sceneLoaded += delegate (Scene scene, LoadSceneMode mode)
            {
-               OnLevelWasLoaded2(arg0.buildIndex);
+               ApplySceneRules(scene.buildIndex);
            };
         }
     }
@@ -89,7 +89,7 @@ public class AdsController : MonoBehaviour
             providers[i].Init();
         }
         // The opening scene loaded before ready was set, so its rules are applied here by hand.
-        OnLevelWasLoaded2(SceneManager.GetActiveScene().buildIndex);
+        ApplySceneRules(SceneManager.GetActiveScene().buildIndex);
         ready = true;
     }
 
@@ -242,7 +242,7 @@ public class AdsController : MonoBehaviour
         shouldShowBanner = false;
     }
 
-    private void OnLevelWasLoaded2(int level)
+    private void ApplySceneRules(int level)
     {
         // No settings asset (which InitializeCoroutine allows) means no scene rules.
         if (adsSettings == null) return;
@@ -259,11 +259,11 @@ public class AdsController : MonoBehaviour
 
     public void TryToShowLargeBanner(bool useOwnAds = true)
     {
-        float val = UnityEngine.Random.Range(0f, 1f);
-        if (enableLogs) Logger.Instance().Log("Rnd " + val);
+        float roll = UnityEngine.Random.Range(0f, 1f);
+        if (enableLogs) Logger.Instance().Log("Rnd " + roll);
         // Roughly 30% of the time a ready interstitial comes first; otherwise skipable video is
         // preferred, falling back to interstitial.
-        if (val < 0.3f && IsAdReady(AdsProvider.AdType.interstitial))
+        if (roll < 0.3f && IsAdReady(AdsProvider.AdType.interstitial))
         {
             ShowAd(AdsProvider.AdType.interstitial);
             return;
@@ -286,12 +286,12 @@ public class AdsController : MonoBehaviour
     {
         if (IsAdReady(AdsProvider.AdType.unskipablevideo))
         {
-            ShowAd(AdsProvider.AdType.unskipablevideo, delegate (bool b)
+            ShowAd(AdsProvider.AdType.unskipablevideo, delegate (bool completed)
             {
-                Debug.Log("VideoFinished " + b);
+                Debug.Log("VideoFinished " + completed);
                 // onVideoFinished fires only when the provider reports true, which for AdMob means
                 // the reward was earned.
-                if (b && onVideoFinished != null) onVideoFinished.Invoke();
+                if (completed && onVideoFinished != null) onVideoFinished.Invoke();
             });
         }
     }
@@ -316,9 +316,9 @@ public class AdsController : MonoBehaviour
         shouldShowBanner = true;
     }
 
-    public void DummyAdClosed(bool b)
+    public void DummyAdClosed(bool completed)
     {
-        if (dummyCallback != null) dummyCallback(b);
+        if (dummyCallback != null) dummyCallback(completed);
     }
 
 

@@ -19,7 +19,7 @@ public class AutoBanner : MonoBehaviour
     void Start()
     {
         StartCoroutine(CheckCoroutine());
-        SceneManager.sceneLoaded += delegate (Scene arg0, LoadSceneMode arg1)
+        SceneManager.sceneLoaded += delegate (Scene scene, LoadSceneMode mode)
          {
              StartCoroutine(CheckCoroutine());
          };
