@@ -99,9 +99,9 @@ public class ControlScript : MonoBehaviour
         adsController.ShowAd((AdsProvider.AdType)adType.value);
     }
 
-    public void LoadScene(int s)
+    public void LoadScene(int buildIndex)
     {
-        SceneManager.LoadScene(s);
+        SceneManager.LoadScene(buildIndex);
     }
 
 }

@@ -30,16 +30,16 @@ public class DummyAd : MonoBehaviour
 		
 	}
 
-	public void Show(float t)
+	public void Show(float seconds)
 	{
 		gameObject.SetActive(true);
-		timer = t;
+		timer = seconds;
 		if (lblTimer != null)
 		{
 			lblTimer.gameObject.SetActive(false);
 		}
-		// With t of 0 or less no countdown runs, so a later Close reports true.
-		if (t > 0)
+		// With seconds of 0 or less no countdown runs, so a later Close reports true.
+		if (seconds > 0)
 		{
 			StartCoroutine(Timer());
 		}
