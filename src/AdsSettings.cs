@@ -63,9 +63,9 @@ public class AdsSettings : MonoBehaviour
         }
     }
 
-    private void StoreBool(string key, bool b)
+    private void StoreBool(string key, bool value)
     {
-        if (b) PlayerPrefs.SetInt(key, 1);
+        if (value) PlayerPrefs.SetInt(key, 1);
         else PlayerPrefs.SetInt(key, 0);
     }
 
@@ -126,11 +126,11 @@ public class AdsSettings : MonoBehaviour
     private void ApplySettings(string settingsStr)
     {
         settings.Clear();
-        Dictionary<string, string> tmp = ParseMeta(settingsStr);
-        if (tmp.ContainsKey("IMAGEVER"))
+        Dictionary<string, string> meta = ParseMeta(settingsStr);
+        if (meta.ContainsKey("IMAGEVER"))
         {
             int val = -1;
-            int.TryParse(tmp["IMAGEVER"], out val);
+            int.TryParse(meta["IMAGEVER"], out val);
             if (imageVer < val)
             {
                 AddSetting("UPDATEIMAGE", "1");
@@ -140,52 +140,52 @@ public class AdsSettings : MonoBehaviour
                 AddSetting("UPDATEIMAGE", "0");
             }
         }
-        if (tmp.ContainsKey("SHOWADS"))
+        if (meta.ContainsKey("SHOWADS"))
         {
-            string s = tmp["SHOWADS"];
+            string s = meta["SHOWADS"];
             s = s.Trim();
             s = s.Replace(" ", string.Empty);
-            string[] n = s.Split(',');
-            for (int i = 0; i < showAds.Count && i < n.Length; i++)
+            string[] values = s.Split(',');
+            for (int i = 0; i < showAds.Count && i < values.Length; i++)
             {
                 int val = 1;
-                int.TryParse(n[i], out val);
+                int.TryParse(values[i], out val);
                 showAds[i] = val == 1;
-                AddSetting("SHOWADS" + i, n[i]);
+                AddSetting("SHOWADS" + i, values[i]);
             }
-            for (int i = showAds.Count; i < n.Length; i++)
+            for (int i = showAds.Count; i < values.Length; i++)
             {
                 int val = 1;
-                int.TryParse(n[i], out val);
+                int.TryParse(values[i], out val);
                 showAds.Add(val == 1);
-                AddSetting("SHOWADS" + i, n[i]);
+                AddSetting("SHOWADS" + i, values[i]);
             }
-            tmp.Remove("SHOWADS");
+            meta.Remove("SHOWADS");
         }
-        if (tmp.ContainsKey("SHOWTOPBANNER"))
+        if (meta.ContainsKey("SHOWTOPBANNER"))
         {
-            string s = tmp["SHOWTOPBANNER"];
+            string s = meta["SHOWTOPBANNER"];
             s = s.Trim();
             s = s.Replace(" ", string.Empty);
-            string[] n = s.Split(',');
-            for (int i = 0; i < showTopBanner.Count && i < n.Length; i++)
+            string[] values = s.Split(',');
+            for (int i = 0; i < showTopBanner.Count && i < values.Length; i++)
             {
                 int val = 1;
-                int.TryParse(n[i], out val);
+                int.TryParse(values[i], out val);
                 showTopBanner[i] = val == 1;
-                AddSetting("SHOWTOPBANNER" + i, n[i]);
+                AddSetting("SHOWTOPBANNER" + i, values[i]);
             }
-            for (int i = showTopBanner.Count; i < n.Length; i++)
+            for (int i = showTopBanner.Count; i < values.Length; i++)
             {
                 int val = 1;
-                int.TryParse(n[i], out val);
+                int.TryParse(values[i], out val);
                 showTopBanner.Add(val == 1);
-                AddSetting("SHOWTOPBANNER" + i, n[i]);
+                AddSetting("SHOWTOPBANNER" + i, values[i]);
             }
-            tmp.Remove("SHOWTOPBANNER");
+            meta.Remove("SHOWTOPBANNER");
         }
 
-        foreach (KeyValuePair<string, string> pair in tmp)
+        foreach (KeyValuePair<string, string> pair in meta)
         {
             AddSetting(pair.Key, pair.Value);
         }
@@ -207,15 +207,15 @@ public class AdsSettings : MonoBehaviour
 
     private void LoadRemoteSettings()
     {
-        string bundle = adsSettingsURL + Application.identifier;
-        bundle += "&market=android";
+        string url = adsSettingsURL + Application.identifier;
+        url += "&market=android";
 #if UNITY_WSA_8_1 && !UNITY_EDITOR
-        bundle += "&market=wp81";
+        url += "&market=wp81";
 #endif
 #if UNITY_WSA_10_0 && !UNITY_EDITOR
-        bundle += "&market=wp10";
+        url += "&market=wp10";
 #endif
-        DownloadProgress = GMADownloader.Instance().Download(bundle, DownloadFinished, DownloadError);
+        DownloadProgress = GMADownloader.Instance().Download(url, DownloadFinished, DownloadError);
     }
 
     private void DownloadFinished(object result)
@@ -228,11 +228,11 @@ public class AdsSettings : MonoBehaviour
         if (System.IO.File.Exists(filePath))
         {
             string text = System.IO.File.ReadAllText(filePath);
-            Dictionary<string, string> tmp = ParseMeta(text);
-            if (tmp.ContainsKey("IMAGEVER"))
+            Dictionary<string, string> storedMeta = ParseMeta(text);
+            if (storedMeta.ContainsKey("IMAGEVER"))
             {
                 int val = -1;
-                int.TryParse(tmp["IMAGEVER"], out val);
+                int.TryParse(storedMeta["IMAGEVER"], out val);
                 imageVer = val;
 
             }
