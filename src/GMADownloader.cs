@@ -90,8 +90,7 @@ public class GMADownloader : MonoBehaviour
 		// Several queued downloads start on consecutive frames and then run side by side.
 		if (downloadingQueue.Count > 0)
 		{
-			System.Object o = downloadingQueue.Dequeue();
-			DownloadParams prms = (DownloadParams) o;
+			DownloadParams prms = (DownloadParams) downloadingQueue.Dequeue();
             downloadingFiles.Add(prms.url);
 			StartCoroutine(DownloadCoroutine(prms));
 		}

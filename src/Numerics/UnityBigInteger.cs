@@ -176,8 +176,7 @@ namespace Numerics
 
             // Keeps four decimal places of the factor: 250 * 1.23456 becomes 12345 * 250 / 10000,
             // which is 308 after integer division.
-            var temp = (new BigInteger(Math.Truncate(rightSide * k).ToString()) * leftSide.Value) / k;
-            result.Value = temp;
+            result.Value = (new BigInteger(Math.Truncate(rightSide * k).ToString()) * leftSide.Value) / k;
 
             return result;
         }
