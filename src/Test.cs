@@ -14,9 +14,9 @@ public class Test : MonoBehaviour
     
     private void Start()
     {
-        BigInteger a = new BigInteger("1.00K");
-        var t = a.Short();
-        Debug.LogError(t + " " + new BigInteger(t));
+        BigInteger number = new BigInteger("1.00K");
+        var shortForm = number.Short();
+        Debug.LogError(shortForm + " " + new BigInteger(shortForm));
     }
 
     [ContextMenu("TestMult")]

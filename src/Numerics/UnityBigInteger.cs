@@ -187,10 +187,10 @@ namespace Numerics
             UnityBigInteger result = new UnityBigInteger();
 
             // Scales both divisor and dividend by 10000: 100 / 2.5 gives 1000000 / 25000 = 40.
-            var mulRes = new BigInteger((rightSide*k).ToString());
-            var temp = (leftSide.Value * k) / mulRes;
+            var scaledDivisor = new BigInteger((rightSide*k).ToString());
+            var quotient = (leftSide.Value * k) / scaledDivisor;
             // Adds the quotient to the fresh result, which starts at zero.
-            result.Value = result.Value + temp;
+            result.Value = result.Value + quotient;
 
 
             return result;
