@@ -44,7 +44,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
 
     private bool isDoubleVibration = false;
 
-    private bool isApplicationFocus = false;
+    private bool isOfflineIncomeShown = false;
 
     public float GetSeconds = 0;
 
@@ -136,14 +136,14 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     {
         if (!isFocus)
         {
-            isApplicationFocus = false;
+            isOfflineIncomeShown = false;
             // The time is saved on every loss of focus, and TimeOffline measures from it on
             // return.
             PlayerData.Instance.LastGameTimeSave();
         }
 
         // Regaining focus pays only if no popup has been shown since the last loss of focus.
-        if (isFocus && !isApplicationFocus)
+        if (isFocus && !isOfflineIncomeShown)
         {
             TimeOffline();
         }
@@ -189,7 +189,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
             {
                 // This flag is set only when a payout popup is shown. It stops a later focus event
                 // from paying again until focus is lost and LastGameTime is saved again.
-                isApplicationFocus = true;
+                isOfflineIncomeShown = true;
                 Singleton<GUIController>.Instance.FindScreenWithCast<ScreenPassiveIncomeExample>().Init(income.ToString);
                 Singleton<GUIController>.Instance.showScreen<ScreenPassiveIncomeExample>();
             }
@@ -302,24 +302,24 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
 
         for (int i = 0; i < GameBoardList[0].GetAllBlockList.Count; i++)
         {
-            Vector3 temp = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetAllBlockList[i].transform.position);
+            Vector3 screenPoint = GameController.Instance.MainCamera.WorldToScreenPoint(GameBoardList[0].GetAllBlockList[i].transform.position);
 
-            if (temp.x < minXPosition)
+            if (screenPoint.x < minXPosition)
             {
-                minXPosition = temp.x;
+                minXPosition = screenPoint.x;
             }
-            if (temp.x > maxXPosition)
+            if (screenPoint.x > maxXPosition)
             {
-                maxXPosition = temp.x;
+                maxXPosition = screenPoint.x;
             }
 
-            if (temp.y < minYPosition)
+            if (screenPoint.y < minYPosition)
             {
-                minYPosition = temp.y;
+                minYPosition = screenPoint.y;
             }
-            if (temp.y > maxYPosition)
+            if (screenPoint.y > maxYPosition)
             {
-                maxYPosition = temp.y;
+                maxYPosition = screenPoint.y;
             }
         }
         isCheckPosition = true;
@@ -1004,30 +1004,30 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         else
         {
             Vector3 gameObjectBlockPosition = currentBlock.gameObject.transform.position;
-            var cameraMainBlock = GameController.Instance.MainCamera.ScreenToWorldPoint(Input.mousePosition);
+            var pointerWorldPosition = GameController.Instance.MainCamera.ScreenToWorldPoint(Input.mousePosition);
 
             BlockShapeSpawner.Instance.CreateShapeID(tempBlock.transform, gameObjectBlockPosition, TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].Shape.ShapeID, TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].CurrentIndexForm);
 
-            var field = BlockShapeSpawner.Instance.CreatedLastShapeInfo.gameObject.GetComponent<RectTransform>();
+            var shapeRect = BlockShapeSpawner.Instance.CreatedLastShapeInfo.gameObject.GetComponent<RectTransform>();
             Vector3[] corners = new Vector3[4];
-            field.GetWorldCorners(corners);
+            shapeRect.GetWorldCorners(corners);
             // One third of the spawned shape's world width is used as the cell size, so the shape
             // prefab is taken to be three cells wide. For example, a width of 1.5 gives a cell
             // size of 0.5.
-            var sizeDelta = (Mathf.Abs(corners[0].x - corners[2].x)) / 3;
+            var cellSize = (Mathf.Abs(corners[0].x - corners[2].x)) / 3;
             var pos = currentBlock.PosInPrefab;
-            float x = sizeDelta * -pos.x;
-            float y = sizeDelta * pos.y;
+            float x = cellSize * -pos.x;
+            float y = cellSize * pos.y;
             // The tapped cell's PosInPrefab is scaled by the cell size, and its x and y are
             // swapped in the subtracted vector. For example, with a cell size of 0.5 and
             // PosInPrefab (1, 2), x is -0.5 and y is 1.0, so the shape moves by -(1.0, -0.5). This
             // puts the lifted shape's tapped cell under the finger.
-            field.transform.position -= new Vector3(y, x, 0);
+            shapeRect.transform.position -= new Vector3(y, x, 0);
 
             // This keeps the gap between the shape and the pointer. While dragging, only
             // non-booster shapes add it back, so a lifted plant does not jump to centre on the
             // finger.
-            offset = field.transform.position - cameraMainBlock;
+            offset = shapeRect.transform.position - pointerWorldPosition;
 
             if (TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].BackBlockShape != null)
             {
@@ -1137,15 +1137,15 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         }
     }
 
-    private void ChangeSpritesBoosterUsed(int gameBoard, int i, int j)
+    private void ChangeSpritesBoosterUsed(int gameBoard, int saveIndex, int cellIndex)
     {
-        if (TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].BoosterBlock[j].BoosterUsedList != null && TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].BoosterBlock[j].BoosterUsedList.Count > 0)
+        if (TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].BoosterBlock[cellIndex].BoosterUsedList != null && TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].BoosterBlock[cellIndex].BoosterUsedList.Count > 0)
         {
             List<BoosterTypeEnum> copyBoosterList = new List<BoosterTypeEnum>();
-            var boosterList = TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].BoosterBlock[j].BoosterUsedList;
+            var boosterList = TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].BoosterBlock[cellIndex].BoosterUsedList;
             for (int k = 0; k < boosterList.Count; k++)
             {
-                if (boosterList[k] != TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].Shape.BoosterType)
+                if (boosterList[k] != TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].Shape.BoosterType)
                 {
                     copyBoosterList.Add(boosterList[k]);
                 }
@@ -1153,11 +1153,11 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
             // The filtered copy replaces the list, removing every entry of this booster's type.
             // When none are left, the back cell becomes transparent.
             boosterList = copyBoosterList;
-            TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].BoosterBlock[j].BoosterUsedList = boosterList;
+            TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].BoosterBlock[cellIndex].BoosterUsedList = boosterList;
 
             if (boosterList.Count <= 0)
             {
-                TempGameBoardInfoList[gameBoard].SaveSetShapeList[i].BoosterBlock[j].BackCellImage.color = new Color(1, 1, 1, 0);
+                TempGameBoardInfoList[gameBoard].SaveSetShapeList[saveIndex].BoosterBlock[cellIndex].BackCellImage.color = new Color(1, 1, 1, 0);
             }
         }
     }
@@ -1246,13 +1246,13 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 {
                     Numerics.UnityBigInteger damage = new Numerics.UnityBigInteger(PlayerData.Instance.HoeBaseDamageInfo.CurrentBaseDamage);
 
-                    float chance = UnityEngine.Random.Range(0.0f, 100.0f);
+                    float roll = UnityEngine.Random.Range(0.0f, 100.0f);
 
                     // The critical chance, doubled when IsDoubleChanceCrit is set, is compared
                     // with a roll from 0 to 100.
                     double criticalChance = PlayerData.Instance.HoeCriticalHitInfo.IsDoubleChanceCrit ? PlayerData.Instance.HoeCriticalHitInfo.CurrentChanceCriticalHit * 2 : PlayerData.Instance.HoeCriticalHitInfo.CurrentChanceCriticalHit;
                     bool IsCriticalHit = false;
-                    if (chance <= criticalChance)
+                    if (roll <= criticalChance)
                     {
                         double multiCriticalHit = PlayerData.Instance.HoeMultiCriticalHitInfo.CurrentMultiCriticalHit;
 
@@ -1288,7 +1288,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
 
     private void ClearBooster(int boardIndex, int saveIndex)
     {
-        var tempShapeInformation = new List<TempShapeInforamtion>();
+        var remainingShapes = new List<TempShapeInforamtion>();
 
         // Only boosters are reset here. The entry is removed from the list in either case.
         if (TempGameBoardInfoList[boardIndex].SaveSetShapeList[saveIndex].Shape.BoosterBlockInfo != null)
@@ -1342,22 +1342,22 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
         }
         // A new list without the entry at saveIndex takes the old list's place, so later indexes
         // move down by one.
-        tempShapeInformation.Clear();
+        remainingShapes.Clear();
         for (int i = 0; i < TempGameBoardInfoList[boardIndex].SaveSetShapeList.Count; i++)
         {
             if (i != saveIndex)
             {
-                tempShapeInformation.Add(TempGameBoardInfoList[boardIndex].SaveSetShapeList[i]);
+                remainingShapes.Add(TempGameBoardInfoList[boardIndex].SaveSetShapeList[i]);
             }
         }
 
-        TempGameBoardInfoList[boardIndex].SaveSetShapeList = tempShapeInformation;
+        TempGameBoardInfoList[boardIndex].SaveSetShapeList = remainingShapes;
         GameBoardGenerator.Instance.SaveGame();
     }
 
     private void RewriteSaveSetShape()
     {
-        List<TempShapeInforamtion> tempShapeInformation = new List<TempShapeInforamtion>();
+        List<TempShapeInforamtion> remainingShapes = new List<TempShapeInforamtion>();
 
         for (int i = 0; i < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList.Count; i++)
         {
@@ -1377,17 +1377,17 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                             if (TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType == BoosterTypeEnum.Sprayer || TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType == BoosterTypeEnum.RareSprayer)
                             {
                                 TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterBlockInfo.IsPosted = true;
-                                for (int index1 = 0; index1 < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock.Count; index1++)
+                                for (int k = 0; k < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock.Count; k++)
                                 {
-                                    TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock[index1].SpeedProgress = 1f;
+                                    TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock[k].SpeedProgress = 1f;
                                 }
                             }
                             if (TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType == BoosterTypeEnum.GardenGnome || TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType == BoosterTypeEnum.RareGardenGnome)
                             {
                                 TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterBlockInfo.IsPosted = true;
-                                for (int index1 = 0; index1 < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock.Count; index1++)
+                                for (int k = 0; k < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock.Count; k++)
                                 {
-                                    TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock[index1].BoosterDoubleIncome = 1;
+                                    TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].BoosterBlock[k].BoosterDoubleIncome = 1;
                                 }
                             }
                             if (TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[i].Shape.BoosterType == BoosterTypeEnum.Scarecrow)
@@ -1402,12 +1402,12 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 // then ends the search.
                 if (isCheckToDelete)
                 {
-                    tempShapeInformation.Clear();
+                    remainingShapes.Clear();
                     for (int j = 0; j < TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList.Count; j++)
                     {
                         if (j != i)
                         {
-                            tempShapeInformation.Add(TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[j]);
+                            remainingShapes.Add(TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList[j]);
                         }
                     }
 
@@ -1415,7 +1415,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 }
             }
         }
-        TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList = tempShapeInformation;
+        TempGameBoardInfoList[CurrentGameBoardId].SaveSetShapeList = remainingShapes;
         gameBoardGenerator.SaveGame();
     }
 
@@ -1655,34 +1655,34 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     }
 
     #endregion
-    private Rect GetFigureSize(List<Block> highlightingBlock, Vector3 rotation)
+    private Rect GetFigureSize(List<Block> blocks, Vector3 rotation)
     {
         Vector2? min = null;
         Vector2? max = null;
-        Vector2? min1 = null;
-        Vector2? max1 = null;
+        Vector2? worldMin = null;
+        Vector2? worldMax = null;
 
         // Each cell's position is summed and then averaged.
-        Vector3 center = highlightingBlock[0].transform.position;
+        Vector3 center = blocks[0].transform.position;
 
-        for (int i = 0; i < highlightingBlock.Count; i++)
+        for (int i = 0; i < blocks.Count; i++)
         {
             var corners = new Vector3[4];
-            (highlightingBlock[i].transform as RectTransform)?.GetWorldCorners(corners);
+            (blocks[i].transform as RectTransform)?.GetWorldCorners(corners);
 
             foreach (var corner in corners)
             {
-                if (min1 == null)
-                    min1 = corner;
+                if (worldMin == null)
+                    worldMin = corner;
                 else
-                    min1 = new Vector2(Mathf.Min(min1.Value.x, corner.x), Mathf.Min(min1.Value.y, corner.y));
-                if (max1 == null)
-                    max1 = corner;
+                    worldMin = new Vector2(Mathf.Min(worldMin.Value.x, corner.x), Mathf.Min(worldMin.Value.y, corner.y));
+                if (worldMax == null)
+                    worldMax = corner;
                 else
-                    max1 = new Vector2(Mathf.Max(max1.Value.x, corner.x), Mathf.Max(max1.Value.y, corner.y));
+                    worldMax = new Vector2(Mathf.Max(worldMax.Value.x, corner.x), Mathf.Max(worldMax.Value.y, corner.y));
             }
 
-            var rect = highlightingBlock[i].transform as RectTransform;
+            var rect = blocks[i].transform as RectTransform;
 
             // The bounds use each cell's anchoredPosition and sizeDelta, so all cells must share
             // one parent for the sizes to be comparable.
@@ -1700,9 +1700,9 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 max = new Vector2(Mathf.Max(max.Value.x, bottomRight.x), Mathf.Max(max.Value.y, bottomRight.y));
 
             if (i > 0)
-                center += highlightingBlock[i].transform.position;
+                center += blocks[i].transform.position;
         }
-        center /= highlightingBlock.Count;
+        center /= blocks.Count;
         center.z = 0;
         var size = max.Value - min.Value;
 
@@ -1713,7 +1713,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
 
         // The position comes from the world-space corners of all cells. The size comes from the
         // anchored sizes in the parent's local units, because sizeDelta is set in those units.
-        return new Rect((min1.Value + max1.Value) / 2, size);
+        return new Rect((worldMin.Value + worldMax.Value) / 2, size);
     }
     public static float WrapAngle(float angle)
     {
