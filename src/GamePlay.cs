@@ -15,7 +15,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
 {
     [HideInInspector] public List<Block> blockGrid = new List<Block>();
     public ShapeInfo currentShape = null;
-    public List<GamePlay.TempGameBoardInformation> TempGameBoardInfoList = new List<TempGameBoardInformation>();
+    public List<TempGameBoardInformation> TempGameBoardInfoList = new List<TempGameBoardInformation>();
 
     private Transform hittingBlock = null;
     public List<Block> highlightingBlocks;
@@ -222,9 +222,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
     TimeSpan CheckTimeOut(DateTime date)
     {
 
-        TimeSpan timeOut = DateTime.Now - date;
-
-        return timeOut;
+        return DateTime.Now - date;
     }
 
     /// <summary>
@@ -971,11 +969,7 @@ public class GamePlay : Singleton<GamePlay>, IPointerDownHandler
                 TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].IsTap = false;
             }
 
-            Block block = TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].BlockMatrixList[i];
-
-            Block lastBlock = block;
-
-            LastBlocks.Add(lastBlock);
+            LastBlocks.Add(TempGameBoardInfoList[index].SaveSetShapeList[blockIndex].BlockMatrixList[i]);
         }
 
         Vector3 newPosition = GameController.Instance.MainCamera.ScreenToWorldPoint(Input.mousePosition);
