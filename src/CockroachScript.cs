@@ -52,7 +52,7 @@ public class CockroachScript : MonoBehaviour
 
         // Width comes from the screen aspect. For example, orthographic size 5 on 1080x1920 gives
         // a height of 10 and a width of 5.625.
-        float aspect = (float)Screen.width / (float)Screen.height;
+        float aspect = (float)Screen.width / Screen.height;
         var cameraWidth = cameraHeight * aspect;
         var cameraDepth = cameraHeight;
         Bounds bounds = new Bounds(

@@ -13,7 +13,7 @@ public class GameController : Singleton<GameController>
     void Awake()
     {
         // Height divided by width, e.g. 1920 / 1080 = 1.777 for a portrait 16:9 screen.
-        screenAspect = (float)Screen.height / (float)Screen.width;
+        screenAspect = (float)Screen.height / Screen.width;
     }
 
     public bool isInternetAvailable()
