@@ -46,8 +46,7 @@ public class GarbageObject : MonoBehaviour {
         // example, 37 of 120 health gives 3700/120 = 30, shown as 0.30 on the bar.
         var proportion = (new UnityBigInteger(GarbageInfo.CurrentHealth) * 100);
         var percent = (int)(proportion.Value / new UnityBigInteger(GarbageInfo.DefaultHealth).Value);
-        float procent1 = (float)percent / 100;  
-        GamePlayUI.Instance.ChangeHealthProgressBar(procent1);
+        GamePlayUI.Instance.ChangeHealthProgressBar((float)percent / 100);
 
         if (GamePlayUI.Instance.GetHealthText != null) {
             GamePlayUI.Instance.GetHealthText.text = new UnityBigInteger(GarbageInfo.CurrentHealth).Short + "/" + new UnityBigInteger(GarbageInfo.DefaultHealth).Short;

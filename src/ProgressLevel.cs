@@ -48,7 +48,6 @@ public class ProgressLevel : MonoBehaviour
         currentProgressValue *= 100;
         // A zero maximum would divide by zero here, so NeedGlobalLevelExp must never be "0".
         int progressValue = (int)(currentProgressValue.Value / maxProgressValue.Value);
-        float progress = (float)progressValue / 100;
-        progressBar.fillAmount = progress;
+        progressBar.fillAmount = (float)progressValue / 100;
     }
 }

@@ -56,8 +56,7 @@ public class ScreenRaven : ScreenGUI
     private void GetReward()
     {
         PlayerData.Instance.Vibration();
-        var income = getIncomeX1;
-        PlayerData.Instance.ChangeMoney(income.ToString,false);
+        PlayerData.Instance.ChangeMoney(getIncomeX1.ToString,false);
 
         if (goldParticle != null)
         {
@@ -76,8 +75,7 @@ public class ScreenRaven : ScreenGUI
         // With ads disabled the tripled reward is paid straight away, without showing a video.
         if (PlayerData.Instance.IsNoAds)
         {
-            var income = getIncomeX3;
-            PlayerData.Instance.ChangeMoney(income.ToString,false);
+            PlayerData.Instance.ChangeMoney(getIncomeX3.ToString,false);
             if (goldParticle != null)
             {
                 goldParticle.Emit(40);
@@ -92,8 +90,7 @@ public class ScreenRaven : ScreenGUI
                 b =>
                 {
                     if (!b) return;   // only a completed ad grants the reward
-                    var income = getIncomeX3;
-                    PlayerData.Instance.ChangeMoney(income.ToString,false);
+                    PlayerData.Instance.ChangeMoney(getIncomeX3.ToString,false);
                     if (goldParticle != null)
                     {
                         goldParticle.Emit(40);
