@@ -22,9 +22,9 @@ public class GarbageObject : MonoBehaviour {
 
     void Start() {
         if (gameObject.GetComponent<Image>() != null) {
-            var alpha = gameObject.GetComponent<Image>().color;
-            alpha.a = 1;
-            gameObject.GetComponent<Image>().color = alpha;
+            var color = gameObject.GetComponent<Image>().color;
+            color.a = 1;
+            gameObject.GetComponent<Image>().color = color;
         }
     }
     /// <summary>
@@ -98,7 +98,7 @@ public class GarbageObject : MonoBehaviour {
     /// Crit hits are shown in red. Each text is tracked so the board can take the list when the
     /// object is removed.
     /// </summary>
-    private void DamageText(Vector3 position, string damag, bool isCrit = false) {
+    private void DamageText(Vector3 position, string damage, bool isCrit = false) {
         var instanceText = Instantiate(GamePlay.Instance.GameBoardList[GamePlay.Instance.CurrentGameBoardId].GetDamageGarbageAnimationPrefab, GamePlay.Instance.GameBoardList[GamePlay.Instance.CurrentGameBoardId].transform);
         position = new Vector3(position.x, position.y, 0);
         instanceText.transform.position = position;
@@ -108,20 +108,20 @@ public class GarbageObject : MonoBehaviour {
             text.color = Color.red;
         }
 
-        text.text = "-" + damag;
+        text.text = "-" + damage;
         destroyDamageText.Add(instanceText);
     }
 
     private void DestroyDamageText() {
         Destroy(destroyDamageText[0].gameObject);
-        List<UnityEngine.GameObject> objectInformation = new List<UnityEngine.GameObject>();
+        List<UnityEngine.GameObject> remainingTexts = new List<UnityEngine.GameObject>();
 
         for (int i = 0; i < destroyDamageText.Count; i++) {
             if (destroyDamageText[i] != null) {
-                objectInformation.Add(destroyDamageText[i]);
+                remainingTexts.Add(destroyDamageText[i]);
             }
         }
-        destroyDamageText = objectInformation;
+        destroyDamageText = remainingTexts;
     }
 
     IEnumerator DestroyParticle() {
