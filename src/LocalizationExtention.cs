@@ -24,11 +24,11 @@ using UnityEngine.UI;
  			}
  		}
  		
-     		public static void SetTag(this GameObject txt, string localizedTag)
+     		public static void SetTag(this GameObject textObject, string localizedTag)
      		{
-     			if(txt.GetComponent<Text>() != null)
+     			if(textObject.GetComponent<Text>() != null)
      			{
-     				SetTag(txt.GetComponent<Text>(), localizedTag);
+     				SetTag(textObject.GetComponent<Text>(), localizedTag);
      			}
  		}	
      		
@@ -37,11 +37,11 @@ using UnityEngine.UI;
  		 	txt.text = Singleton<LocalizationManager>.Instance.GetLocalizedTextForTag(tag);
  		}
  		
- 		public static void SetLocalizedTextForTag(this GameObject txt, string tag)
+ 		public static void SetLocalizedTextForTag(this GameObject textObject, string tag)
  		{ 			
- 		 	if(txt.GetComponent<Text>() != null)
+ 		 	if(textObject.GetComponent<Text>() != null)
  		 	{
- 		 		SetLocalizedTextForTag(txt.GetComponent<Text>(), tag);
+ 		 		SetLocalizedTextForTag(textObject.GetComponent<Text>(), tag);
  		 	}
  		}
 		
@@ -62,11 +62,11 @@ using UnityEngine.UI;
      			txt.text = replacedString;
      		}				
      		
- 		public static void SetLocalizedTextForTag(this GameObject txt, string tag, List<SpecialTagReplacer> specialTagsToReplace)
+ 		public static void SetLocalizedTextForTag(this GameObject textObject, string tag, List<SpecialTagReplacer> specialTagsToReplace)
  		{ 			
- 		 	if(txt.GetComponent<Text>() != null)
+ 		 	if(textObject.GetComponent<Text>() != null)
  		 	{
- 		 		SetLocalizedTextForTag(txt.GetComponent<Text>(), tag, specialTagsToReplace);
+ 		 		SetLocalizedTextForTag(textObject.GetComponent<Text>(), tag, specialTagsToReplace);
  		 	}
  		} 	
 		

@@ -15,11 +15,11 @@ public class ShapeBlockList : ScriptableObject
 	[Header("Бустеры")]
 	public List<BoosterInfo> BoosterBlocks;
 
-	public ShapeBlockSpawn GetShapeInfo(int index)
+	public ShapeBlockSpawn GetShapeInfo(int blockID)
 	{
 		// The argument is matched against BlockID, not used as a list position; an unknown ID logs
 		// an error and returns null.
-		int findIndex = ShapeBlocks.FindIndex((ShapeBlockSpawn info) => { return info.BlockID == index; });
+		int findIndex = ShapeBlocks.FindIndex((ShapeBlockSpawn info) => { return info.BlockID == blockID; });
 		if (findIndex == -1)
 		{
 			Debug.LogError("Not found shape id");
