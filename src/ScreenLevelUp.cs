@@ -54,8 +54,7 @@ public class ScreenLevelUp : ScreenGUI
         // At tutorial step 7 the pointer moves on to the boosters button, and the step becomes 8.
         if (PlayerData.Instance.IsTutorial && Singleton<GamePlay>.Instance.TutorialStep == 7)
         {
-            Vector3 TapPosition = Singleton<Toolbar>.Instance.BoostersButton.transform.position;
-            Singleton<ScreenTutorial>.Instance.TutorialSteps(TapPosition, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
+            Singleton<ScreenTutorial>.Instance.TutorialSteps(Singleton<Toolbar>.Instance.BoostersButton.transform.position, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
         }
         Singleton<GameBoardGenerator>.Instance.SaveGame();
         Hide();
@@ -77,8 +76,7 @@ public class ScreenLevelUp : ScreenGUI
             }
             if (PlayerData.Instance.IsTutorial && Singleton<GamePlay>.Instance.TutorialStep == 7)
             {
-                Vector3 TapPosition = Singleton<Toolbar>.Instance.BoostersButton.transform.position;
-                Singleton<ScreenTutorial>.Instance.TutorialSteps(TapPosition, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
+                Singleton<ScreenTutorial>.Instance.TutorialSteps(Singleton<Toolbar>.Instance.BoostersButton.transform.position, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
             }
             Singleton<GameBoardGenerator>.Instance.SaveGame();
             Hide();
@@ -100,8 +98,7 @@ public class ScreenLevelUp : ScreenGUI
                 }
                 if (PlayerData.Instance.IsTutorial && Singleton<GamePlay>.Instance.TutorialStep == 7)
                 {
-                    Vector3 TapPosition = Singleton<Toolbar>.Instance.BoostersButton.transform.position;
-                    Singleton<ScreenTutorial>.Instance.TutorialSteps(TapPosition, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
+                    Singleton<ScreenTutorial>.Instance.TutorialSteps(Singleton<Toolbar>.Instance.BoostersButton.transform.position, Singleton<Toolbar>.Instance.BoostersButton.transform, 7);
                 }
                 Singleton<GameBoardGenerator>.Instance.SaveGame();
                 Hide();
