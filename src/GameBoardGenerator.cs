@@ -124,12 +124,12 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 		{
 			return;
 		}
-		List<SaveGameBoardInformation> list = new List<SaveGameBoardInformation>();
+		List<SaveGameBoardInformation> saveGameBoardInfoList = new List<SaveGameBoardInformation>();
 		for (int i = 0; i < gameBoardList.Count; i++)
 		{
 			SaveGameBoardInformation saveGameBoardInformation = new SaveGameBoardInformation();
 			saveGameBoardInformation.FieldType = gameBoardList[i].FieldType;
-			List<BlockAllMatrix> list2 = new List<BlockAllMatrix>();
+			List<BlockAllMatrix> blockAllMatrixList = new List<BlockAllMatrix>();
 			for (int j = 0; j < gameBoardList[i].GetAllBlockList.Count; j++)
 			{
 				BlockAllMatrix blockAllMatrix = new BlockAllMatrix
@@ -150,50 +150,50 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 					blockAllMatrix.GarbageType = gameBoardList[i].GetAllBlockList[j].GarbageObject.GarbageInfo.GargabeType;
 				}
 				blockAllMatrix.BlockSpriteAlpha = gameBoardList[i].GetAllBlockList[j].blockImage.color.a;
-				list2.Add(blockAllMatrix);
+				blockAllMatrixList.Add(blockAllMatrix);
 			}
-			saveGameBoardInformation.BlockAllMatrixList = list2;
+			saveGameBoardInformation.BlockAllMatrixList = blockAllMatrixList;
 			// The saved id is the list position, which matches how LoadGameBoards rebuilds boards
 			// by index.
 			saveGameBoardInformation.GameBoardId = i;
-			List<SaveShapeInfo> list3 = new List<SaveShapeInfo>();
+			List<SaveShapeInfo> saveShapeInfoList = new List<SaveShapeInfo>();
 			List<GamePlay.TempGameBoardInformation> tempGameBoardInfoList = GamePlay.Instance.TempGameBoardInfoList;
-			int num = tempGameBoardInfoList.FindIndex((GamePlay.TempGameBoardInformation info) => info.GameBoardId == gameBoardList[i].GetGameBoardId());
+			int tempInfoIndex = tempGameBoardInfoList.FindIndex((GamePlay.TempGameBoardInformation info) => info.GameBoardId == gameBoardList[i].GetGameBoardId());
 			// A board with no temp information is saved with an empty pending-shape list.
-			if (num != -1)
+			if (tempInfoIndex != -1)
 			{
-				for (int k = 0; k < tempGameBoardInfoList[num].SaveSetShapeList.Count; k++)
+				for (int k = 0; k < tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList.Count; k++)
 				{
 					SaveShapeInfo saveShapeInfo = new SaveShapeInfo();
 					saveShapeInfo.BlockMatrixList = new List<BlockMatrix>();
-					for (int l = 0; l < tempGameBoardInfoList[num].SaveSetShapeList[k].BlockMatrixList.Count; l++)
+					for (int l = 0; l < tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].BlockMatrixList.Count; l++)
 					{
 						BlockMatrix blockMatrix = new BlockMatrix
 						{
-							ColumnId = tempGameBoardInfoList[num].SaveSetShapeList[k].BlockMatrixList[l].columnID,
-							RowId = tempGameBoardInfoList[num].SaveSetShapeList[k].BlockMatrixList[l].rowID
+							ColumnId = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].BlockMatrixList[l].columnID,
+							RowId = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].BlockMatrixList[l].rowID
 						};
 						saveShapeInfo.BlockMatrixList.Add(blockMatrix);
 					}
-					saveShapeInfo.CurrentRipeningTime = tempGameBoardInfoList[num].SaveSetShapeList[k].CurrentRipeningTime;
-					saveShapeInfo.ShapeFormIndex = tempGameBoardInfoList[num].SaveSetShapeList[k].CurrentIndexForm;
-					saveShapeInfo.ShapeId = tempGameBoardInfoList[num].SaveSetShapeList[k].Shape.ShapeID;
-					saveShapeInfo.SpeedRipeningTime = tempGameBoardInfoList[num].SaveSetShapeList[k].SpeedRipeningTime;
-					saveShapeInfo.IsBoosterSaveInfo = tempGameBoardInfoList[num].SaveSetShapeList[k].Shape.isBooster;
-					list3.Add(saveShapeInfo);
+					saveShapeInfo.CurrentRipeningTime = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].CurrentRipeningTime;
+					saveShapeInfo.ShapeFormIndex = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].CurrentIndexForm;
+					saveShapeInfo.ShapeId = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].Shape.ShapeID;
+					saveShapeInfo.SpeedRipeningTime = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].SpeedRipeningTime;
+					saveShapeInfo.IsBoosterSaveInfo = tempGameBoardInfoList[tempInfoIndex].SaveSetShapeList[k].Shape.isBooster;
+					saveShapeInfoList.Add(saveShapeInfo);
 				}
 			}
-			saveGameBoardInformation.GameShapeInfoList = list3;
-			list.Add(saveGameBoardInformation);
+			saveGameBoardInformation.GameShapeInfoList = saveShapeInfoList;
+			saveGameBoardInfoList.Add(saveGameBoardInformation);
 		}
-		PlayerData.Instance.SetSaveGameBoardInfo(list);
+		PlayerData.Instance.SetSaveGameBoardInfo(saveGameBoardInfoList);
 	}
 
 	public void LoadGameBoards()
 	{
 		// A value of 1 under this key skips restoring and always builds two fresh boards.
-		bool flag = PlayerPrefs.GetInt("IsFirstStart") == 1;
-		if (!flag)
+		bool isFirstStart = PlayerPrefs.GetInt("IsFirstStart") == 1;
+		if (!isFirstStart)
 		{
 			if (PlayerData.Instance.GetSaveGameBoardInfoList.Count > 0)
 			{
@@ -201,7 +201,7 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 				// gameBoardList[i].
 				CreateGameBoards(PlayerData.Instance.GetSaveGameBoardInfoList.Count);
 				List<SaveGameBoardInformation> loadGameBoardInfo = PlayerData.Instance.GetSaveGameBoardInfoList;
-				List<GamePlay.TempGameBoardInformation> list = new List<GamePlay.TempGameBoardInformation>();
+				List<GamePlay.TempGameBoardInformation> tempGameBoardInfoList = new List<GamePlay.TempGameBoardInformation>();
 				for (int i = 0; i < loadGameBoardInfo.Count; i++)
 				{
 					GamePlay.TempGameBoardInformation tempGameBoardInformation = new GamePlay.TempGameBoardInformation();
@@ -214,65 +214,65 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 						tempShapeInforamtion.IsBoosterSaveInfo = loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo;
 						// Boosters are found by their BlockID among the shelf's booster shapes in
 						// ShapeInfoList, the list the index is used on.
-						int num = ((!loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo) ? BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId) : BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.isBooster && info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId));
-						tempShapeInforamtion.Shape = BlockShapeSpawner.Instance.ShapeInfoList[num];
+						int shapeIndex = ((!loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo) ? BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId) : BlockShapeSpawner.Instance.ShapeInfoList.FindIndex((ShapeInfo info) => info.isBooster && info.ShapeID == loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId));
+						tempShapeInforamtion.Shape = BlockShapeSpawner.Instance.ShapeInfoList[shapeIndex];
 						tempShapeInforamtion.CurrentIndexForm = loadGameBoardInfo[i].GameShapeInfoList[j].ShapeFormIndex;
-						BlockShapeSpawner.Instance.ShapeInfoList[num].CurrentIndexForms = 0;
+						BlockShapeSpawner.Instance.ShapeInfoList[shapeIndex].CurrentIndexForms = 0;
 						for (int k = 0; k < loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList.Count; k++)
 						{
 							int rowId = loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList[k].RowId;
 							int columnId = loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList[k].ColumnId;
 							// Saved cells that no longer match a row and column on the board are
 							// dropped silently.
-							int num2 = gameBoardList[i].GetAllBlockList.FindIndex((Block info) => info.rowID == rowId && info.columnID == columnId);
-							if (num2 != -1)
+							int blockIndex = gameBoardList[i].GetAllBlockList.FindIndex((Block info) => info.rowID == rowId && info.columnID == columnId);
+							if (blockIndex != -1)
 							{
-								tempShapeInforamtion.BlockMatrixList.Add(gameBoardList[i].GetAllBlockList[num2]);
+								tempShapeInforamtion.BlockMatrixList.Add(gameBoardList[i].GetAllBlockList[blockIndex]);
 							}
 						}
 						tempGameBoardInformation.SaveSetShapeList.Add(tempShapeInforamtion);
 					}
 					tempGameBoardInformation.GameBoardId = i;
-					list.Add(tempGameBoardInformation);
+					tempGameBoardInfoList.Add(tempGameBoardInformation);
 				}
 				// Temp shape information must be in place before the cells are restored and
 				// UpdateGamePlayMathematics runs.
-				GamePlay.Instance.TempGameBoardInfoList = list;
-				for (int l = 0; l < loadGameBoardInfo.Count; l++)
+				GamePlay.Instance.TempGameBoardInfoList = tempGameBoardInfoList;
+				for (int i = 0; i < loadGameBoardInfo.Count; i++)
 				{
-					for (int m = 0; m < loadGameBoardInfo[l].BlockAllMatrixList.Count; m++)
+					for (int j = 0; j < loadGameBoardInfo[i].BlockAllMatrixList.Count; j++)
 					{
-						if (loadGameBoardInfo[l].BlockAllMatrixList[m].IsGarbage)
+						if (loadGameBoardInfo[i].BlockAllMatrixList[j].IsGarbage)
 						{
-							int num3 = gameBoardList[l].GetAllBlockList.FindIndex((Block info) => info.rowID == loadGameBoardInfo[l].BlockAllMatrixList[m].RowId && info.columnID == loadGameBoardInfo[l].BlockAllMatrixList[m].ColumnId);
-							if (num3 != -1)
+							int blockIndex = gameBoardList[i].GetAllBlockList.FindIndex((Block info) => info.rowID == loadGameBoardInfo[i].BlockAllMatrixList[j].RowId && info.columnID == loadGameBoardInfo[i].BlockAllMatrixList[j].ColumnId);
+							if (blockIndex != -1)
 							{
-								Block block = gameBoardList[l].GetAllBlockList[num3];
+								Block block = gameBoardList[i].GetAllBlockList[blockIndex];
 								// Garbage cells are rebuilt through LoadGarbage with their saved
 								// type and health, not by copying the plain fields.
-								gameBoardList[l].LoadGarbage(loadGameBoardInfo[l].BlockAllMatrixList[m].GarbageType, loadGameBoardInfo[l].BlockAllMatrixList[m].GarbageCurrentHealth, loadGameBoardInfo[l].BlockAllMatrixList[m].GarbageDefaultHealth, block);
+								gameBoardList[i].LoadGarbage(loadGameBoardInfo[i].BlockAllMatrixList[j].GarbageType, loadGameBoardInfo[i].BlockAllMatrixList[j].GarbageCurrentHealth, loadGameBoardInfo[i].BlockAllMatrixList[j].GarbageDefaultHealth, block);
 							}
 						}
 						else
 						{
-							int num4 = gameBoardList[l].GetAllBlockList.FindIndex((Block info) => info.rowID == loadGameBoardInfo[l].BlockAllMatrixList[m].RowId && info.columnID == loadGameBoardInfo[l].BlockAllMatrixList[m].ColumnId);
-							if (num4 != -1)
+							int blockIndex = gameBoardList[i].GetAllBlockList.FindIndex((Block info) => info.rowID == loadGameBoardInfo[i].BlockAllMatrixList[j].RowId && info.columnID == loadGameBoardInfo[i].BlockAllMatrixList[j].ColumnId);
+							if (blockIndex != -1)
 							{
-								Block block2 = gameBoardList[l].GetAllBlockList[num4];
-								block2.PosInPrefab = loadGameBoardInfo[l].BlockAllMatrixList[m].PosInPrefab;
-								block2.blockID = loadGameBoardInfo[l].BlockAllMatrixList[m].BlockId;
-								block2.CurrentShapeType = loadGameBoardInfo[l].BlockAllMatrixList[m].CurrentShapeType;
-								block2.isFilled = loadGameBoardInfo[l].BlockAllMatrixList[m].IsFilled;
-								block2.IsGarbage = false;
-								block2.blockImage.sprite = loadGameBoardInfo[l].BlockAllMatrixList[m].BlockSprite;
-								Color color = block2.blockImage.color;
-								color.a = loadGameBoardInfo[l].BlockAllMatrixList[m].BlockSpriteAlpha;
-								block2.blockImage.color = color;
+								Block block = gameBoardList[i].GetAllBlockList[blockIndex];
+								block.PosInPrefab = loadGameBoardInfo[i].BlockAllMatrixList[j].PosInPrefab;
+								block.blockID = loadGameBoardInfo[i].BlockAllMatrixList[j].BlockId;
+								block.CurrentShapeType = loadGameBoardInfo[i].BlockAllMatrixList[j].CurrentShapeType;
+								block.isFilled = loadGameBoardInfo[i].BlockAllMatrixList[j].IsFilled;
+								block.IsGarbage = false;
+								block.blockImage.sprite = loadGameBoardInfo[i].BlockAllMatrixList[j].BlockSprite;
+								Color color = block.blockImage.color;
+								color.a = loadGameBoardInfo[i].BlockAllMatrixList[j].BlockSpriteAlpha;
+								block.blockImage.color = color;
 								// A non-garbage saved cell clears any garbage object still on that
 								// block.
-								if (block2.GarbageObject != null)
+								if (block.GarbageObject != null)
 								{
-									block2.GarbageObject.RemoveObject();
+									block.GarbageObject.RemoveObject();
 								}
 							}
 						}
@@ -281,40 +281,40 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 				// Recomputed once after cells are restored, so the shape placement below sees the
 				// restored board.
 				GamePlay.Instance.UpdateGamePlayMathematics();
-				for (int n = 0; n < loadGameBoardInfo.Count; n++)
+				for (int i = 0; i < loadGameBoardInfo.Count; i++)
 				{
-					for (int num5 = 0; num5 < loadGameBoardInfo[n].GameShapeInfoList.Count; num5++)
+					for (int j = 0; j < loadGameBoardInfo[i].GameShapeInfoList.Count; j++)
 					{
-						List<Block> array = new List<Block>();
-						for (int num6 = 0; num6 < loadGameBoardInfo[n].GameShapeInfoList[num5].BlockMatrixList.Count; num6++)
+						List<Block> blocks = new List<Block>();
+						for (int k = 0; k < loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList.Count; k++)
 						{
 							// Looks up in GetBlockList, not GetAllBlockList as in the earlier
 							// passes.
-							int num7 = GamePlay.Instance.GameBoardList[n].GetBlockList.FindIndex((Block info) => info.columnID == loadGameBoardInfo[n].GameShapeInfoList[num5].BlockMatrixList[num6].ColumnId && info.rowID == loadGameBoardInfo[n].GameShapeInfoList[num5].BlockMatrixList[num6].RowId);
-							if (num7 != -1)
+							int blockIndex = GamePlay.Instance.GameBoardList[i].GetBlockList.FindIndex((Block info) => info.columnID == loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList[k].ColumnId && info.rowID == loadGameBoardInfo[i].GameShapeInfoList[j].BlockMatrixList[k].RowId);
+							if (blockIndex != -1)
 							{
-								array.Add(GamePlay.Instance.GameBoardList[n].GetBlockList[num7]);
+								blocks.Add(GamePlay.Instance.GameBoardList[i].GetBlockList[blockIndex]);
 							}
 						}
 						// ShapeId is used here directly as an index into ShapeInfoList, unlike the
 						// FindIndex lookup above.
-						ShapeInfo shapeInfo = BlockShapeSpawner.Instance.ShapeInfoList[loadGameBoardInfo[n].GameShapeInfoList[num5].ShapeId];
-						shapeInfo.isBooster = loadGameBoardInfo[n].GameShapeInfoList[num5].IsBoosterSaveInfo;
-						shapeInfo.CurrentIndexForms = loadGameBoardInfo[n].GameShapeInfoList[num5].ShapeFormIndex;
-						GamePlay.Instance.CreateAllShape(array, shapeInfo, n, num5);
+						ShapeInfo shapeInfo = BlockShapeSpawner.Instance.ShapeInfoList[loadGameBoardInfo[i].GameShapeInfoList[j].ShapeId];
+						shapeInfo.isBooster = loadGameBoardInfo[i].GameShapeInfoList[j].IsBoosterSaveInfo;
+						shapeInfo.CurrentIndexForms = loadGameBoardInfo[i].GameShapeInfoList[j].ShapeFormIndex;
+						GamePlay.Instance.CreateAllShape(blocks, shapeInfo, i, j);
 						// Rotation is applied after CreateAllShape using the restored form index.
 						shapeInfo.ChangeBlockRotation(false, shapeInfo.CurrentIndexForms);
 					}
 				}
 				// Recomputed again after the pending shapes have been placed.
 				GamePlay.Instance.UpdateGamePlayMathematics();
-				for (int num8 = 0; num8 < gameBoardList.Count; num8++)
+				for (int i = 0; i < gameBoardList.Count; i++)
 				{
-					gameBoardList[num8].ChangeUsedBlockList();
+					gameBoardList[i].ChangeUsedBlockList();
 					// FieldType is assumed to be at the same index in the saved list as the board,
 					// since both lists have the same count.
-					gameBoardList[num8].FieldType = loadGameBoardInfo[num8].FieldType;
-					gameBoardList[num8].UpdateSettingGameBoard();
+					gameBoardList[i].FieldType = loadGameBoardInfo[i].FieldType;
+					gameBoardList[i].UpdateSettingGameBoard();
 				}
 			}
 			else
@@ -338,10 +338,10 @@ public class GameBoardGenerator : Singleton<GameBoardGenerator>
 	private void UnlockLevel()
 	{
 		// Only the board whose id matches CurrentGameBoardId is unlocked; no match does nothing.
-		int num = gameBoardList.FindIndex((GameBoard info) => info.GetGameBoardId() == PlayerData.Instance.CurrentGameBoardId);
-		if (num != -1)
+		int boardIndex = gameBoardList.FindIndex((GameBoard info) => info.GetGameBoardId() == PlayerData.Instance.CurrentGameBoardId);
+		if (boardIndex != -1)
 		{
-			gameBoardList[num].UnlockGameBoard();
+			gameBoardList[boardIndex].UnlockGameBoard();
 		}
 	}
 
