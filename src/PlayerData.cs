@@ -65,7 +65,7 @@ public class PlayerData : MonoBehaviour
     public bool IsNoAds;
 
     private SerializedSaveGameBoard serializedSaveGameBoard;
-    private SaveGameBoardConfig saveGameBoardInfo;
+    private SaveGameBoardConfig saveGameBoardConfig;
 
     public DateTime LoadedTime;
     public DateTime LastTime;
@@ -189,9 +189,8 @@ public class PlayerData : MonoBehaviour
     public string RoundUp(string value, double stepValue)
     {
         UnityBigInteger bigNumber = new UnityBigInteger(value);
-        var steps = stepValue;
-        bigNumber = bigNumber * steps;
-        if (steps % 1 > 0)
+        bigNumber = bigNumber * stepValue;
+        if (stepValue % 1 > 0)
         {
             bigNumber = bigNumber + 1;
         }
@@ -205,7 +204,7 @@ public class PlayerData : MonoBehaviour
             Path.Combine(Application.persistentDataPath, DataFileName);
         // The default-load path writes into this asset, so it must be loaded before LoadDefault or
         // Load can run.
-        saveGameBoardInfo = Resources.Load<SaveGameBoardConfig>("SaveGameBoardConfig");
+        saveGameBoardConfig = Resources.Load<SaveGameBoardConfig>("SaveGameBoardConfig");
 
         // The first instance survives scene loads and owns the data; any later copy destroys
         // itself so saved state is loaded only once.
@@ -238,9 +237,9 @@ public class PlayerData : MonoBehaviour
 
     private void LoadGameBoard()
     {
-        var s_serializedBlockPrefab = PlayerPrefs.GetString("SerializedSaveGameBoard", string.Empty);
+        var serializedText = PlayerPrefs.GetString("SerializedSaveGameBoard", string.Empty);
 
-        if (s_serializedBlockPrefab == string.Empty)
+        if (serializedText == string.Empty)
         {
             Debug.Log("Text is empty");
             return;
@@ -248,7 +247,7 @@ public class PlayerData : MonoBehaviour
 
         try
         {
-            var data = Convert.FromBase64String(s_serializedBlockPrefab);
+            var data = Convert.FromBase64String(serializedText);
             var json = System.Text.Encoding.UTF8.GetString(data);
             // Reads a separate Base64-encoded JSON board save from PlayerPrefs; only
             // ArgumentException is caught, which covers malformed Base64.
@@ -271,8 +270,8 @@ public class PlayerData : MonoBehaviour
         ClearData();
         var shapeBlockListConfig = Resources.Load<ShapeBlockList>("ShapeBlockList");
         shapeBlockListConfig.DefaultSettings();
-        saveGameBoardInfo.SaveGameBoardInfo = new List<SaveGameBoardInformation>();
-        saveGameBoardInfoList = saveGameBoardInfo.SaveGameBoardInfo;
+        saveGameBoardConfig.SaveGameBoardInfo = new List<SaveGameBoardInformation>();
+        saveGameBoardInfoList = saveGameBoardConfig.SaveGameBoardInfo;
         ShapeBlocks = shapeBlockListConfig.ShapeBlocks;
         BoosterInfoList = shapeBlockListConfig.BoosterBlocks;
         Level = 1;
@@ -429,19 +428,19 @@ public class PlayerData : MonoBehaviour
         }
     }
 
-    private Coroutine statVibartionCoroutine;
+    private Coroutine vibrationCoroutine;
 
     /// <summary>
     /// Restarting cancels any pulse sequence already running, so overlapping calls never stack.
     /// </summary>
     public void Vibration(int count)
     {
-        if (statVibartionCoroutine != null)
+        if (vibrationCoroutine != null)
         {
-            StopCoroutine(statVibartionCoroutine);
+            StopCoroutine(vibrationCoroutine);
         }
 
-        statVibartionCoroutine = StartCoroutine(VibarationTime(count));
+        vibrationCoroutine = StartCoroutine(VibarationTime(count));
     }
 
     /// <summary>
@@ -460,6 +459,6 @@ public class PlayerData : MonoBehaviour
             yield return new WaitForSeconds(0.2f);
         }
 
-        StopCoroutine(statVibartionCoroutine);
+        StopCoroutine(vibrationCoroutine);
     }
 }
