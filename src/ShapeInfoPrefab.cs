@@ -203,8 +203,7 @@ public class ShapeInfoPrefab : MonoBehaviour
         ProgressUpdate();
 
         // The cached price drives CheckLevelUpButtonEnable and the charge in ShapeLevelUp.
-        var costLevelUpData = new Numerics.UnityBigInteger(shapeInfo.ShapeBlockInfo.CurrentCostLevelUp);
-        costLevelUp = costLevelUpData;
+        costLevelUp = new Numerics.UnityBigInteger(shapeInfo.ShapeBlockInfo.CurrentCostLevelUp);
 
         shapeInfo.CurrentIndexForms = 0;
 
@@ -283,7 +282,7 @@ public class ShapeInfoPrefab : MonoBehaviour
         PlayerData.Instance.Vibration();
         // The charge is taken from the price before CostLevelUp raises it, so the player pays what
         // the button showed.
-        var costD = costLevelUp * -1;
+        var negativeCost = costLevelUp * -1;
         shapeInfo.ShapeBlockInfo.CurrentExp++;
         shapeInfo.ShapeBlockInfo.CurrentLevelUp++;
 
@@ -326,7 +325,7 @@ public class ShapeInfoPrefab : MonoBehaviour
         UpdateInformation();
         // Money changes by the negated old price after the UI refresh, and then the whole board is
         // saved.
-        PlayerData.Instance.ChangeMoney(costD.ToString, false);
+        PlayerData.Instance.ChangeMoney(negativeCost.ToString, false);
         GameBoardGenerator.Instance.SaveGame();
     }
 
@@ -360,8 +359,8 @@ public class ShapeInfoPrefab : MonoBehaviour
         {
             Numerics.UnityBigInteger costLevelUpBigInt = new Numerics.UnityBigInteger(shapeInfo.ShapeBlockInfo.CurrentCostLevelUp);
 
-            var formula = 1.1;
-            costLevelUpBigInt = new Numerics.UnityBigInteger(PlayerData.Instance.RoundUp(costLevelUpBigInt.ToString, formula));
+            var costFactor = 1.1;
+            costLevelUpBigInt = new Numerics.UnityBigInteger(PlayerData.Instance.RoundUp(costLevelUpBigInt.ToString, costFactor));
             
             shapeInfo.ShapeBlockInfo.CurrentCostLevelUp = costLevelUpBigInt.ToString;
         }
