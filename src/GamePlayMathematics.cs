@@ -68,29 +68,29 @@ public class GamePlayMathematics : Singleton<GamePlayMathematics>
                     // The global maturation boost gives x3. Any cell with SpeedProgress above 1
                     // replaces this factor instead of multiplying with it, so a sprayer's 2
                     // overrides the boost's 3.
-                    var maturationActive = 1f;                   
-                    var tap = 1f;
+                    var ripeningSpeed = 1f;                   
+                    var tapSpeed = 1f;
                     if(GamePlayUI.Instance.MaturationBoostActive) 
-                        maturationActive = 3;
+                        ripeningSpeed = 3;
                     // A tapped crop ripens three times faster. For example, with a deltaTime of
                     // 0.02, the boost and a tap together add 0.18.
                     if (currentShape.IsTap) 
-                        tap = 3;
+                        tapSpeed = 3;
                     
                     for (int k = 0; k < currentShape.BlockMatrixList.Count; k++)
                     {
                         if (currentShape.BlockMatrixList[k].SpeedProgress > 1)
                         {
-                            maturationActive = currentShape.BlockMatrixList[k].SpeedProgress;
+                            ripeningSpeed = currentShape.BlockMatrixList[k].SpeedProgress;
                         }
                     }
 
-                    currentShape.CurrentRipeningTime += value * maturationActive * tap;
-                    for (int b = 0; b < currentShape.BlockMatrixList.Count; b++)
+                    currentShape.CurrentRipeningTime += value * ripeningSpeed * tapSpeed;
+                    for (int k = 0; k < currentShape.BlockMatrixList.Count; k++)
                     {
-                        currentShape.BlockMatrixList[b].ChangeProgressBar(currentShape.CurrentRipeningTime);
+                        currentShape.BlockMatrixList[k].ChangeProgressBar(currentShape.CurrentRipeningTime);
                     }
-                    prevSpeedProgress = maturationActive;
+                    prevSpeedProgress = ripeningSpeed;
                     // At payout the income is CurrentIncomePerSecond × booster x2 × the highest
                     // gnome multiplier on the crop's cells × 3 if PolivBoost is active. For
                     // example, 5 × 2 × 2 × 3 gives 60.
@@ -101,14 +101,14 @@ public class GamePlayMathematics : Singleton<GamePlayMathematics>
                         {
                             Numerics.UnityBigInteger incomeValue = new Numerics.UnityBigInteger(PlayerData.Instance.ShapeBlocks[blockInfoIndex].CurrentIncomePerSecond);
                             incomeValue *= boosterMoneyX2;
-                            int boosterMulEnd = 1;
-                            for (int s = 0; s < currentShape.BlockMatrixList.Count; s++)
+                            int incomeMultiplier = 1;
+                            for (int k = 0; k < currentShape.BlockMatrixList.Count; k++)
                             {
-                                if (currentShape.BlockMatrixList[s].BoosterDoubleIncome > boosterMulEnd)
-                                    boosterMulEnd = currentShape.BlockMatrixList[s].BoosterDoubleIncome;
+                                if (currentShape.BlockMatrixList[k].BoosterDoubleIncome > incomeMultiplier)
+                                    incomeMultiplier = currentShape.BlockMatrixList[k].BoosterDoubleIncome;
                             }
 
-                            incomeValue *= boosterMulEnd;
+                            incomeValue *= incomeMultiplier;
                             if (GamePlayUI.Instance.PolivBoostActive)
                             {
                                 incomeValue *= 3;
