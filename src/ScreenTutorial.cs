@@ -154,7 +154,7 @@ public class ScreenTutorial : Singleton<ScreenTutorial>
         StepIndex++;
         Singleton<GamePlay>.Instance.TutorialStep = StepIndex;
         TutorialStep.gameObject.transform.position = startTransform.position;
-        cr_Move = StartCoroutine(cr_tapMone());
+        cr_Move = StartCoroutine(cr_MovePointer());
         PlayerPrefs.SetInt("StepIndex", StepIndex);
         PlayerPrefs.Save();
     }
@@ -174,7 +174,7 @@ public class ScreenTutorial : Singleton<ScreenTutorial>
         StepIndex = index + 1;
         Singleton<GamePlay>.Instance.TutorialStep = StepIndex;
         TutorialStep.gameObject.transform.position = startTransform.position;
-        cr_Move = StartCoroutine(cr_tapMone());
+        cr_Move = StartCoroutine(cr_MovePointer());
         PlayerPrefs.SetInt("StepIndex", StepIndex);
         PlayerPrefs.Save();
     }
@@ -251,7 +251,7 @@ public class ScreenTutorial : Singleton<ScreenTutorial>
         gameObject.SetActive(false);
     }
 
-    private IEnumerator cr_tapMone()
+    private IEnumerator cr_MovePointer()
     {
         float timer = 0f;
         // The loop exits only on exact position equality, reached when timer / EndTime clamps Lerp
@@ -268,7 +268,7 @@ public class ScreenTutorial : Singleton<ScreenTutorial>
         {
             StopCoroutine(cr_Move);
             TutorialStep.gameObject.transform.position = _startTransform.position;
-            cr_Move = StartCoroutine(cr_tapMone());
+            cr_Move = StartCoroutine(cr_MovePointer());
         }
 
     }
