@@ -60,7 +60,7 @@ public class OwnAdsProvider : AdsProvider
         adCanvas.gameObject.SetActive(false);
         imgVertical.gameObject.SetActive(false);
         imgHorizontal.gameObject.SetActive(false);
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         // Wider than tall means landscape: 1920 by 1080 gives 1.78. A square screen counts as
         // portrait.
         if (ratio > 1f)
@@ -84,7 +84,7 @@ public class OwnAdsProvider : AdsProvider
 
         imageURL = verticalImageURL;
         
-        if ((float)Screen.width / (float)Screen.height > 1f)
+        if ((float)Screen.width / Screen.height > 1f)
         {
             imageURL = horizontalImageURL;
         }
@@ -152,7 +152,7 @@ public class OwnAdsProvider : AdsProvider
         Texture2D texture = www.texture;
         img.sprite = Sprite.Create(texture, Rect.MinMaxRect(0, 0, texture.width, texture.height), Vector2.zero);
 
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         float imgRatio = img.sprite.textureRect.width / img.sprite.textureRect.height;
 
         if (orientation == Orientation.horizontal)
