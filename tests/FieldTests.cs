@@ -1,4 +1,4 @@
-// Jobs 1-12 (scene 0) through typed commands, the rules they rest on, and faults (skipped). Field 0 cell (r,c) is
+// Jobs 1-12 (scene 0) through typed commands and the rules they rest on. Field 0 cell (r,c) is
 // at (200+170c, 1510-170r); a dragged shape's cell sits 170 px above the finger. s[i] of Screens = i-th screen + what follows.
 using System;
 using System.IO;
@@ -8,9 +8,9 @@ using Xunit;
 
 namespace Tests
 {
-    using P = GameTests1Player;
+    using P = FieldPlayer;
 
-    static class GameTests1Player
+    static class FieldPlayer
     {
         public const string Clear11 = "tap 370 1170; tap 370 1170; tap 370 1170; tap 370 1170; ", Plant11 = "drag 150 440 370 1000; ",
             LevelUp = "menu PlayerData TestAddExp; click GlobalLevelUpButton; wait 3.1; click LevelUpTakeButton; wait 0.1; ";
@@ -39,7 +39,7 @@ namespace Tests
         public static string Times(int n, string command) => string.Concat(Enumerable.Repeat(command + "; ", n));
     }
 
-    public class GameTests1
+    public class FieldJobTests
     {
         [Fact]
         public void Job01_NewProfile_DefaultsFieldsShelfBoostersHand()
@@ -213,7 +213,7 @@ namespace Tests
         }
     }
 
-    public class GameTests1Rules
+    public class FieldRuleTests
     {
         [Fact]
         public void Placement_RefusesRubbishFilledCellBoardEdge_SaplingAtMaxWontLift()
@@ -252,7 +252,7 @@ namespace Tests
         }
     }
 
-    public class GameTests1Slips
+    public class HoePanelTests
     {
         [Fact] // buttons follow the money after a purchase too: of 700 coins each upgrade leaves less than its next cost (400 < 451, 200 < 301, 100 < 150)
         public void HoeUpgradeButton_OffWhenTheNextCostIsUnaffordable()
