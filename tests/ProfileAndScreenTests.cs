@@ -11,31 +11,15 @@ namespace Tests;
 
 static class Profiles
 {
-    // A saved profile past the tutorial (level-up taken): level 2, money 2500, no crops.
-    static readonly Lazy<string> done = new Lazy<string>(() =>
-    {
-        var d = New();
-        R(d, "wait 1; menu PlayerData TestAddExp; click GlobalLevelUpButton; wait 3.2; click LevelUpTakeButton; wait 0.3");
-        return d;
-    });
     public static string New() => PlayerRun.NewData();
-    public static string Done()
-    {
-        var d = New();
-        foreach (var f in Directory.GetFiles(done.Value)) File.Copy(f, Path.Combine(d, Path.GetFileName(f)));
-        return d;
-    }
+    // A saved profile past the tutorial (level-up taken): level 2, money 2500, no crops.
+    public static string Done() => FieldPlayer.Skipped();
     // Clears cell 11 (a fifth tap in case of no critical hit) and plants the carrot (5 every 3 s) there.
     public static readonly string Plant = string.Concat(Enumerable.Repeat("tap 370 1170; ", 5)) + "wait 1.2; drag 150 440 370 1000; wait 0.3; ";
     public static string R(string d, string c, params string[] a) => Out.Clean(PlayerRun.Run(d, c, a));
     public static string[] T(string o, string name) => Out.Lines(o, "text " + name + " \"").Select(l => l.Split('"')[1]).ToArray();
     public static int[] N(string o, string name) => T(o, name).Select(t => int.Parse(t.TrimStart('+'))).ToArray();
     public static string Pref(string d, string key) => File.ReadLines(Path.Combine(d, "playerprefs.txt")).First(l => l.StartsWith(key + "\t")).Substring(key.Length + 1);
-    public static void SetPref(string d, string key, string v)
-    {
-        var f = Path.Combine(d, "playerprefs.txt");
-        File.WriteAllLines(f, File.ReadAllLines(f).Select(l => l.StartsWith(key + "\t") ? key + "\t" + v : l));
-    }
     /// <summary>Starts again after time away: the output, and the income of the whole 3 s cycles the game can have counted.</summary>
     public static (string, int[]) Away(string d, string c)
     {
@@ -82,7 +66,7 @@ public class SavedProfileTests
         var d = Profiles.Done();
         var o = Profiles.R(d, "wait 0.5; tap 880 1510; screen HealthText; " + Profiles.Plant + "wait 3; click TabBoostersButton; click ActivateButton; "
             + "menu PlayerData TestAddExp; wait 12; click TabHoeButton; click BaseDamageUpgradeButton; screen Hud; screen SaplingCount; screen BoosterCard(Clone); screen OfferRipening; quit");
-        Profiles.SetPref(d, "LastGameTime", FieldPlayer.Now(0)); // no time away: no offline popup
+        FieldPlayer.SetPref(d, "LastGameTime", FieldPlayer.Now(0)); // no time away: no offline popup
         var r = Profiles.R(d, "wait 0.1; screen Hud; screen GameBoard0; screen SaplingCount; screen HoePanel; screen BoosterCard(Clone); tap 880 1510; screen HealthText; wait 16; screen OfferRipening");
         foreach (var name in new[] { "MoneyText", "LevelText", "SaplingCount" }) Assert.Equal(Profiles.T(o, name).Last(), Profiles.T(r, name)[0]);
         Out.InOrder(r, "LevelBarFill sprite=bar fill=1.00", "button GlobalLevelUpButton on", "image Crop0(Clone) sprite=carrot @370,1170", "text BaseDamageLevelText \"Lvl. 2\"",
@@ -111,7 +95,7 @@ public class SavedProfileTests
     public void Job19_Fields_Snap_CurrentTakesInput_NewAtLevel15()
     {
         var d = Profiles.Done();
-        Profiles.SetPref(d, "GlobalLevel", "i14");
+        FieldPlayer.SetPref(d, "GlobalLevel", "i14");
         string all = string.Concat(Enumerable.Range(0, 25).Select(i => $"tap {200 + 170 * (i % 5)} {1510 - 170 * (i / 5)}; "));
         string plant = string.Concat(Enumerable.Range(0, 20).Select(i => $"drag 150 440 {200 + 170 * (i % 5)} {1340 - 170 * (i / 5)}; ")); // a carrot onto rows 0-3
         var o = Profiles.R(d, "wait 0.5; scroll FieldView 0.8; wait 2; screen GameBoard(Clone); " + all + plant + "screen HealthBar; screen GameBoard(Clone); scroll FieldView 0; wait 2; "
@@ -145,7 +129,7 @@ public class ScreenTests
     public void Job32_ScreenManager_PopupOnTop_ScreenHidesOthers()
     {
         var d = Profiles.Done(); // no crop at start, so no offline popup then
-        Profiles.SetPref(d, "LastGameTime", "s" + DateTime.Now.AddMinutes(-10).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        FieldPlayer.SetPref(d, "LastGameTime", "s" + DateTime.Now.AddMinutes(-10).ToString(System.Globalization.CultureInfo.InvariantCulture));
         var parts = Profiles.R(d, "wait 0.5; " + Profiles.Plant + "click SettingsButton; screen Screens; screen LevelText; focus on; screen Screens").Split("text LevelText");
         Assert.Contains("SettingsScreenTitle", parts[0]);
         Assert.Contains("OfflineIncomeScreenTitle", parts[1]);
